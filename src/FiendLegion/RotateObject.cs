@@ -1,0 +1,12 @@
+using UnityEngine;
+
+[ExecuteInEditMode]
+public class RotateObject : MonoBehaviour
+{
+    public Vector3 speed;
+    
+    private void Update()
+    {
+        transform.Rotate((speed * Time.deltaTime));
+    }
+}

@@ -1,0 +1,11 @@
+using MeldaVik.MessagingSystem;
+
+namespace MeldaVik.FiendLegion.Messages
+{
+   public class EndTurnMessage : Message
+   {
+      public EndTurnMessage()
+      {
+      }
+   }
+}

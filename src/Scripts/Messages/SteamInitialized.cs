@@ -1,0 +1,12 @@
+using MeldaVik.MessagingSystem;
+
+namespace MeldaVik.FiendLegion.Messages
+{
+   public class SteamInitialized : Message
+   {
+      public SteamInitialized()
+      {
+
+      }
+   }
+}

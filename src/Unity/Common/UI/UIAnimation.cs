@@ -1,0 +1,8 @@
+using UnityEngine;
+
+namespace MeldaVik.UI
+{
+    public class UIAnimation : MonoBehaviour
+    {
+    }
+}

@@ -1,0 +1,15 @@
+using MeldaVik.Core;
+
+namespace MeldaVik.FiendLegion.Managers
+{
+	public class DebugManager : SingletonComponent<DebugManager>
+	{
+		#region Props
+		public static DebugManager Instance
+		{
+			get { return _Instance as DebugManager; }
+			set { Instance = value; }
+		}
+		#endregion
+	}
+}

@@ -1,0 +1,26 @@
+using MeldaVik.Core;
+using MeldaVik.FiendLegion.Configs;
+using MeldaVik.FiendLegion.Controllers;
+using MeldaVik.FiendLegion.Messages;
+using MeldaVik.FiendLegion.Miscs;
+using MeldaVik.FiendLegion.UI;
+using MeldaVik.FiendLegion.UI.Element;
+using MeldaVik.FiendLegion.Unit;
+using MeldaVik.FiendLegion.Utils;
+using MeldaVik.FiendLegion.Session;
+using MeldaVik.MessagingSystem;
+using UnityEngine;
+
+namespace MeldaVik.FiendLegion.Managers
+{
+	public class DropManager : Singleton<BoardManager>
+	{
+		public enum DropType
+		{
+			Card,
+			Other,
+		}
+
+		public Card selectionID;
+	}
+}
