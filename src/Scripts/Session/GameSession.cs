@@ -5,7 +5,6 @@ using UnityEngine;
 using System;
 
 using MeldaVik.Utility;
-using MeldaVik.AudioSystem;
 using MeldaVik.MessagingSystem;
 using MeldaVik.UI;
 using MeldaVik.FiendLegion.Managers;
@@ -101,7 +100,7 @@ namespace MeldaVik.FiendLegion.Session
          timer = TimeManager.Instance.RegisterTimer(1, () =>
          {
             UpdateTime();
-         });
+         }, null, true);
 
          gameStartTime = Time.realtimeSinceStartup;
          turnStartTime = Time.realtimeSinceStartup;

@@ -33,7 +33,7 @@ namespace MeldaVik.AssetManagement
             _fxQueue.Clear();
         }
 
-        public EffectInstance AddEffectToPlay(Effect effect, GameObject parent, bool needQueue, MovementInfo movement, bool needAttach = true)
+        public EffectInstance AddEffectToPlay(Effect effect, GameObject parent, bool needQueue = false, MovementInfo movement = null, bool needAttach = true)
         {
             if (effect != null)
             {

@@ -207,6 +207,7 @@ namespace MeldaVik.FiendLegion.Managers
             {   // Message processing order is randomly shuffled sometimes. Readd the message to process in the next loop.
                 Debug.LogWarning("Reprocessing unhandled network message of type: " + nm.MessageType);
                 MessageManager.AddMessage(nm);
+                return true;
             }
             _socketManager.ReleaseMessage(nm);
             return true;

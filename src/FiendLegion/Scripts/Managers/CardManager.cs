@@ -138,7 +138,7 @@ public class CardManager : SingletonComponent<CardManager>
             {
                 Card card = player.CardsInDeck[0];
                 player.CardsInDeck.Remove(card);
-                CardUnit cardUnit = new CardUnit(card);
+                CardUnit cardUnit = new CardUnit(card, null);
                 player.CardsInHand.Add(cardUnit);
                 if (player.DropBlocked > 0)
                 {

@@ -1,13 +1,9 @@
 using DigitalRuby.Tween;
-using MeldaVik.FiendLegion.Attribute;
-using MeldaVik.FiendLegion.Library;
 using MeldaVik.FiendLegion.Managers;
 using MeldaVik.FiendLegion.Messages;
 using MeldaVik.FiendLegion.Miscs;
 using MeldaVik.FiendLegion.Session;
 using MeldaVik.FiendLegion.Unit;
-using MeldaVik.FiendLegion.Utils;
-using MeldaVik.FiendLegion.View;
 using MeldaVik.MessagingSystem;
 using MeldaVik.UI;
 using MeldaVik.Utility;
@@ -81,7 +77,7 @@ namespace MeldaVik.FiendLegion.Controllers
 		{
 			if (dragged)
 			{
-				PointerData pointerData = CameraHelper.GetPointerPositionInWordSpace(Camera.main, "Scene");
+				RaycastHit pointerData = CameraHelper.GetPointerPositionInWordSpace(Camera.main, "Scene");
 
 				Vector3 mouseWorldPosition = pointerData.point;
 				DeltaHandler.SetTargetPos(new Vector3(mouseWorldPosition.x, transform.position.y, mouseWorldPosition.z));

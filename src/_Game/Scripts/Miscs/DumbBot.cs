@@ -1,4 +1,3 @@
-using MeldaVik.Api.Effect;
 using MeldaVik.FiendLegion.Configs;
 using MeldaVik.FiendLegion.Managers;
 using MeldaVik.FiendLegion.Messages;

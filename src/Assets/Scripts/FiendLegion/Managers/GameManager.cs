@@ -2,19 +2,13 @@ using DigitalRuby.Tween;
 using MeldaVik.MessagingSystem;
 using MeldaVik;
 using MeldaVik.AssetManagement;
-using MeldaVik.Audio;
 using MeldaVik.Core;
 using MeldaVik.FiendLegion.Configs;
 using MeldaVik.FiendLegion.Entity;
 using MeldaVik.FiendLegion.Messages;
 using MeldaVik.FiendLegion.Miscs;
-using MeldaVik.FiendLegion.Packet;
-using MeldaVik.FiendLegion.Player;
 using MeldaVik.FiendLegion.Session;
 using MeldaVik.FiendLegion.Unit;
-using MeldaVik.FiendLegion.UnitSkill;
-using MeldaVik.FiendLegion.Utility;
-using MeldaVik.Networking.Core;
 using MeldaVik.UI;
 using MeldaVik.Utility;
 using System;
@@ -113,7 +107,7 @@ namespace MeldaVik.FiendLegion.Managers
 
 			SetUpGameUI();
 
-			if (MainPlayer.MySide == Side.RightSide)
+			if (MainPlayer.MySide == Side.Right)
 			{
 				cameraController.FlipCamera(-1);
 			}
@@ -423,7 +417,7 @@ namespace MeldaVik.FiendLegion.Managers
 
 				foreach (CardUnit card in MainPlayer.CardsInHand)
 				{
-					card.Block();
+					card.Block(true);
 				}
 			}
 		}
@@ -541,7 +535,7 @@ namespace MeldaVik.FiendLegion.Managers
 			{
 				case SystemMessage.Surrender:
 					_surrender = true;
-					UIManager.Instance.LoadAndOpenWindow(StaticStrings.UIPrefab + LocalizationManager.SystemLanguage + "/" + StaticStrings.GetFilePath(FilePath.UI_ConfirmPanel), new UI.PopupArgs("Are you sure you want to surrender?", FiendLegion.UI.PopupButtonCategory.YesNo));
+					UIManager.Instance.LoadAndOpenWindow(StaticStrings.UIPrefab + LocalizationManager.SystemLanguage + "/" + StaticStrings.GetFilePath(FilePath.UI_ConfirmPanel), new UI.PopupArgs("Are you sure you want to surrender?", FiendLegion.UI.PopupArgs.YESNO));
 					return true;
 
 				case SystemMessage.Accept:

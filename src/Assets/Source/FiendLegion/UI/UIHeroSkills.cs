@@ -123,6 +123,7 @@ namespace MeldaVik.FiendLegion.UI
                 heroXP.text = $"{0} / {config.expRate}";
 
                 hireContainer.SetActive(true);
+                hirePriceText.text = hero.hirePrice.ToString();
 
                 if (player.Shards < hero.hirePrice && hireButton.interactable)
                 {
@@ -210,7 +211,7 @@ namespace MeldaVik.FiendLegion.UI
                 PlayerEntity player = PlayerManager.MainPlayerEntity;
                 foreach (Item item in data.Items)
                 {
-                    player.AddHero(CardManager.GetCardFromID((ushort)item.ItemID));
+                    player.AddHero(PlayerManager.GetHeroConfigFromID((ushort)item.ItemID));
                 }
 
                 player.Shards -= finalCost;

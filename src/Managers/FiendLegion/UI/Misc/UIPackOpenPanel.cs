@@ -66,11 +66,11 @@ namespace MeldaVik.FiendLegion.UI
             {
                 if (items[i].Type == ItemType.Currency)
                 {
-                    if (items[i].ItemID == (uint)CurrencyType.Coin)
+                    if (items[i].ItemID == (uint)CurrencyType.Coins)
                     {
                         player.Coins += quantities[i];
                     }
-                    else if (items[i].ItemID == (uint)CurrencyType.Shard)
+                    else if (items[i].ItemID == (uint)CurrencyType.Shards)
                     {
                         player.Shards += quantities[i];
                     }
@@ -98,7 +98,7 @@ namespace MeldaVik.FiendLegion.UI
 
                 if (items[i].Type == ItemType.Currency)
                 {
-                    if (items[i].ItemID == (uint)CurrencyType.Shard)
+                    if (items[i].ItemID == (uint)CurrencyType.Shards)
                     {
                         // Add shard prefab
                         obj = Instantiate(shardPrefab);

@@ -4,7 +4,6 @@ using UnityEngine.UI;
 using MeldaVik.MessagingSystem;
 using System;
 using TMPro;
-using MeldaVik.Variables;
 using MeldaVik.FiendLegion.Managers;
 using MeldaVik.FiendLegion.Entity;
 using MeldaVik.AssetManagement;
@@ -550,7 +549,7 @@ namespace MeldaVik.FiendLegion.UI
             if (cardModel.GetComponent<CardInDeckController>() == null)
                 cardModel.AddComponent<CardInDeckController>();
             cardModel.GetComponent<CardInDeckController>().Index = index;
-            cardModel.GetComponent<CardInDeckController>().Type = CardControllerType.Model;
+            cardModel.GetComponent<CardInDeckController>().Type = CardControllerType.Pool;
 
             _cardModelPool.Add(cardModel);
         }
@@ -1320,7 +1319,7 @@ namespace MeldaVik.FiendLegion.UI
             if(PlayerManager.MainPlayerEntity.CollectionSize < craftDeck.Size + 10)
             {
                 string message = "Your collection cannot have fewer than 10 cards.";
-                UIManager.Instance.LoadAndOpenWindow(StaticStrings.UIPrefab + LocalizationManager.SystemLanguage + "/" + StaticStrings.GetFilePath(FilePath.UI_ConfirmPanel), new PopupArgs(message, (byte)SystemMessage.Yes));
+                UIManager.Instance.LoadAndOpenWindow(StaticStrings.UIPrefab + LocalizationManager.SystemLanguage + "/" + StaticStrings.GetFilePath(FilePath.UI_ConfirmPanel), new PopupArgs(message, PopupArgs.ACCEPT));
                 return;
             }
 
@@ -1333,7 +1332,7 @@ namespace MeldaVik.FiendLegion.UI
                 items.Add(new Item(ItemType.Card, card.Object.Card.cardID, card.Object.Card.Name, 0, CurrencyType.Null));
                 quantities.Add(card.Object.Quantity);
             }
-            items.Add(new Item(ItemType.Currency, (int)CurrencyType.Shard, string.Empty, 0, CurrencyType.Null));
+            items.Add(new Item(ItemType.Currency, (int)CurrencyType.Shards, string.Empty, 0, CurrencyType.Null));
             quantities.Add((uint)gambleCurrency);
 
             NetworkManager.SendNetWorkMessage(new GambleMessage(1, items, quantities), NetworkMessageType.Gamble);
@@ -1382,7 +1381,7 @@ namespace MeldaVik.FiendLegion.UI
             if (PlayerManager.MainPlayerEntity.CollectionSize < disenchantDeck.Size + 10)
             {
                 string message = "Your collection cannot have fewer than 10 cards.";
-                UIManager.Instance.LoadAndOpenWindow(StaticStrings.UIPrefab + LocalizationManager.SystemLanguage + "/" + StaticStrings.GetFilePath(FilePath.UI_ConfirmPanel), new PopupArgs(message, (byte)SystemMessage.Yes));
+                UIManager.Instance.LoadAndOpenWindow(StaticStrings.UIPrefab + LocalizationManager.SystemLanguage + "/" + StaticStrings.GetFilePath(FilePath.UI_ConfirmPanel), new PopupArgs(message, PopupArgs.ACCEPT));
                 return;
             }
 

@@ -3,20 +3,15 @@ using System.Collections.Generic;
 using UnityEngine;
 using MeldaVik.AssetManagement;
 using MeldaVik.Core;
-using MeldaVik.Debug;
 using MeldaVik.FiendLegion.Configs;
 using MeldaVik.FiendLegion.Messages;
 using MeldaVik.FiendLegion.Miscs;
-using MeldaVik.FiendLegion.Network;
-using MeldaVik.FiendLegion.Serialization;
 using MeldaVik.FiendLegion.Session;
 using MeldaVik.FiendLegion.Skill;
 using MeldaVik.FiendLegion.Unit;
 using MeldaVik.MessagingSystem;
-using MeldaVik.Networking;
-using MeldaVik.Serialization;
 using MeldaVik.Utility;
-using MeldaVik.Utility.CameraHelper;
+using static MeldaVik.Utility.CameraHelper;
 
 namespace MeldaVik.FiendLegion.Managers
 {

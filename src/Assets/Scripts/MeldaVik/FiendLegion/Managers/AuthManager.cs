@@ -36,7 +36,7 @@ namespace MeldaVik.FiendLegion.Managers
 
         public void SetTargetServer(NetworkManager.LoadBalancerTarget target)
         {
-            if (target == NetworkManager.LoadBalancerTarget.None ||
+            if (target == NetworkManager.LoadBalancerTarget.Local ||
                 target == NetworkManager.LoadBalancerTarget.Development)
             {
                 targetAuthServerBaseAddress = devAuthServerBaseAddress;

@@ -86,8 +86,6 @@ namespace MeldaVik.FiendLegion.UI
                 cardPacks[i].SetValue(DataManager.CardCoinCost[i]);
             }
 
-            MessageManager.AddHandler(typeof(ShopRefreshMessage), OnShopRefresh);
-
             foreach (var obj in panels)
             {
                 panelStartPositions.Add(obj.transform.localPosition);
@@ -100,6 +98,7 @@ namespace MeldaVik.FiendLegion.UI
 
             CheckValues();
 
+            MessageManager.AddHandler(typeof(ShopRefreshMessage), OnShopRefresh);
             foreach (ShopRefreshMessage packMessage in PurchaseManager.shopData)
             {
                 MessageManager.AddMessage(packMessage);
@@ -152,6 +151,7 @@ namespace MeldaVik.FiendLegion.UI
 
             MessageManager.RemoveHandler(typeof(UIButtonClickedMessage), OnUIButtonClicked);
             MessageManager.RemoveHandler(typeof(CurrencyChangedMessage), OnCurrencyChanged);
+            MessageManager.RemoveHandler(typeof(ShopRefreshMessage), OnShopRefresh);
         }
 
         public void PurchaseCardPack(int id)
@@ -159,7 +159,7 @@ namespace MeldaVik.FiendLegion.UI
             _packType = (byte)id;
             if (requireConfirmation)
             {
-                UIManager.Instance.LoadAndOpenWindow(string.Concat(StaticStrings.UIPrefab, LocalizationManager.SystemLanguage, "/", StaticStrings.GetFilePath(FilePath.UI_ConfirmPanel)), new PopupArgs("Confirm purchase?", (byte)MessageType.YesNo));
+                UIManager.Instance.LoadAndOpenWindow(string.Concat(StaticStrings.UIPrefab, LocalizationManager.SystemLanguage, "/", StaticStrings.GetFilePath(FilePath.UI_ConfirmPanel)), new PopupArgs("Confirm purchase?", PopupArgs.YESNO));
             }
             else
             {
@@ -170,7 +170,7 @@ namespace MeldaVik.FiendLegion.UI
 
         public void ShowGemConfirmPanel(int type)
         {
-            UIManager.Instance.LoadAndOpenWindow(string.Concat(StaticStrings.UIPrefab, LocalizationManager.SystemLanguage, "/", StaticStrings.GetFilePath(FilePath.UI_ConfirmPanel)), new PopupArgs("Confirm purchase?", (byte)MessageType.YesNo));
+            UIManager.Instance.LoadAndOpenWindow(string.Concat(StaticStrings.UIPrefab, LocalizationManager.SystemLanguage, "/", StaticStrings.GetFilePath(FilePath.UI_ConfirmPanel)), new PopupArgs("Confirm purchase?", PopupArgs.YESNO));
             _packType = (byte)type;
         }
 
@@ -179,6 +179,10 @@ namespace MeldaVik.FiendLegion.UI
         void OnPurchaseReturn(string data)
         {
             PurchaseReturnMessage packMessage = JsonUtility.FromJson<PurchaseReturnMessage>(data);
+            if (packMessage.Code <= 0)
+            {
+                return;
+            }
             PlayerEntity playerEntity = PlayerManager.MainPlayerEntity;
             uint totalCost = 0;
 
@@ -215,7 +219,7 @@ namespace MeldaVik.FiendLegion.UI
 
             if (packMessage.Code <= 0)
             {
-                UIManager.Instance.LoadAndOpenWindow(string.Concat(StaticStrings.UIPrefab, LocalizationManager.SystemLanguage, "/", StaticStrings.GetFilePath(FilePath.UI_ConfirmPanel)), new PopupArgs(packMessage.Message, (byte)MessageType.OK));
+                UIManager.Instance.LoadAndOpenWindow(string.Concat(StaticStrings.UIPrefab, LocalizationManager.SystemLanguage, "/", StaticStrings.GetFilePath(FilePath.UI_ConfirmPanel)), new PopupArgs(packMessage.Message, PopupArgs.ACCEPT));
             }
             else
             {
@@ -243,7 +247,7 @@ namespace MeldaVik.FiendLegion.UI
         {
             if (!PlayerManager.MainPlayerEntity.registered)
             {
-                UIManager.Instance.LoadAndOpenWindow(string.Concat(StaticStrings.UIPrefab, LocalizationManager.SystemLanguage, "/", StaticStrings.GetFilePath(FilePath.UI_ConfirmPanel)), new PopupArgs("You must register your account in order to spend your hard-earned cash.", (byte)MessageType.OK));
+                UIManager.Instance.LoadAndOpenWindow(string.Concat(StaticStrings.UIPrefab, LocalizationManager.SystemLanguage, "/", StaticStrings.GetFilePath(FilePath.UI_ConfirmPanel)), new PopupArgs("You must register your account in order to spend your hard-earned cash.", PopupArgs.ACCEPT));
                 return;
             }
 

@@ -141,7 +141,7 @@ namespace MeldaVik.FiendLegion.UI
             {
                 UIManager.Instance.LoadAndOpenWindow(StaticStrings.UIPrefab + LocalizationManager.SystemLanguage
                                                          + "/" + StaticStrings.GetFilePath(FilePath.UI_ConfirmPanel),
-                                                     new PopupArgs(deckMessage, PopupArgs.PopupButtonType.Close));
+                                                     new PopupArgs(deckMessage, PopupArgs.ACCEPT));
                 return;
             }
 

@@ -1,0 +1,8 @@
+namespace MeldaVik.AssetManagement
+{
+    public enum LoadSource
+    {
+        Resource,
+        AssetBundle,
+    }
+}

@@ -1,0 +1,7 @@
+namespace MeldaVik.Core
+{
+    public interface IReusable
+    {
+        void Reset();
+    }
+}

@@ -1,0 +1,10 @@
+namespace MeldaVik.Effects
+{
+    public enum CameraShakeType
+    {
+        None,
+        Light,
+        Normal,
+        Strong,
+    }
+}

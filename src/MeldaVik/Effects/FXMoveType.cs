@@ -1,0 +1,9 @@
+namespace MeldaVik.Effects
+{
+    public enum FXMoveType
+    {
+        None,
+        Linear,
+        Cubic,
+    }
+}

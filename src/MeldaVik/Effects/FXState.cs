@@ -1,0 +1,10 @@
+namespace MeldaVik.Effects
+{
+    public enum FXState
+    {
+        Ready,
+        Playing,
+        Finished,
+        Dormant,
+    }
+}

@@ -1,0 +1,15 @@
+namespace MeldaVik.FiendLegion.Messages
+{
+    public enum SystemMessage
+    {
+        None,
+        Accept,
+        Decline,
+        EndTurn,
+        Shuffle,
+        HeroPower,
+        Surrender,
+        Help,
+        Mana,
+    }
+}

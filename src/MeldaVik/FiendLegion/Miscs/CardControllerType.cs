@@ -1,0 +1,10 @@
+namespace MeldaVik.FiendLegion.Miscs
+{
+    public enum CardControllerType
+    {
+        Model,
+        Pool,
+        Slot,
+        ModelRightClick,
+    }
+}

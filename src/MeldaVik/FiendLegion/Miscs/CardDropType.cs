@@ -1,0 +1,9 @@
+namespace MeldaVik.FiendLegion.Miscs
+{
+    public enum CardDropType
+    {
+        Unit,
+        Target,
+        Auto,
+    }
+}

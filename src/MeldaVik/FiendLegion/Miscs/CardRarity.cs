@@ -1,0 +1,6 @@
+namespace MeldaVik.FiendLegion.Miscs
+{
+    public enum CardRarity
+    {
+    }
+}

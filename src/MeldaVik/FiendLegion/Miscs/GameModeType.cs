@@ -1,0 +1,7 @@
+namespace MeldaVik.FiendLegion.Miscs
+{
+    public enum GameModeType
+    {
+        Selection = 0,
+    }
+}

@@ -1,0 +1,11 @@
+namespace MeldaVik.FiendLegion.Miscs
+{
+    public enum HighlightType
+    {
+        None,
+        Operatable,
+        Chosen,
+        FriendTargeted,
+        OppoTargeted,
+    }
+}

@@ -1,0 +1,7 @@
+namespace MeldaVik.FiendLegion.Miscs
+{
+    public enum MatchType
+    {
+        General = 0,
+    }
+}

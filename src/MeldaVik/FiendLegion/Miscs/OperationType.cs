@@ -1,0 +1,8 @@
+namespace MeldaVik.FiendLegion.Miscs
+{
+    public enum OperationType
+    {
+        Continuous,
+        Delayed,
+    }
+}

@@ -1,0 +1,7 @@
+namespace MeldaVik.FiendLegion.Miscs
+{
+    public enum PlayerRequestStatusCode
+    {
+        Update = 1,
+    }
+}

@@ -1,0 +1,14 @@
+namespace MeldaVik.FiendLegion.Miscs
+{
+    public enum SkillType
+    {
+        Auto,
+        Action,
+        Group,
+        OnAttacked,
+        OnBoard,
+        OnDead,
+        OnMove,
+        OnStartTurn,
+    }
+}

@@ -1,0 +1,9 @@
+namespace MeldaVik.FiendLegion.Miscs
+{
+    public enum StatusType
+    {
+        None,
+        Buff,
+        Debuff,
+    }
+}

@@ -1,0 +1,11 @@
+namespace MeldaVik.FiendLegion.Miscs
+{
+    public enum TargetSelectType
+    {
+        Default,
+        Summon,
+        Multiple,
+        Global,
+        Tower,
+    }
+}

@@ -1,0 +1,9 @@
+namespace MeldaVik.UI
+{
+    public enum UIState
+    {
+        Initial,
+        Open,
+        Closed,
+    }
+}

@@ -1,0 +1,17 @@
+using UnityEngine;
+
+namespace MeldaVik.Utility
+{
+    public static class SettingHelper
+    {
+        public static int GetInt(string key, int defaultValue = 0)
+        {
+            return PlayerPrefs.GetInt(key, defaultValue);
+        }
+
+        public static void SetInt(string key, int value)
+        {
+            PlayerPrefs.SetInt(key, value);
+        }
+    }
+}
