@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Linq;
 using UnityEngine;
 
 namespace MeldaVik.MessagingSystem
@@ -57,7 +56,7 @@ namespace MeldaVik.MessagingSystem
                 {
                     return;
                 }
-                batch = _queue.OrderByDescending(m => m.Priority).ToArray();
+                batch = _queue.ToArray();
                 _queue.Clear();
             }
 
