@@ -21,7 +21,7 @@ namespace MeldaVik.Host
         public static readonly Dictionary<string, string[]> Scenes = new Dictionary<string, string[]>
         {
             { "Splash", new[] { "Prefabs/Scenes/Splash" } },
-            { "Menu_UI", new[] { "Prefabs/Managers" } },
+            { "Menu_UI", new[] { "Prefabs/Managers", "Prefabs/Social" } },
         };
 
         private static PointerEventData _pointer;

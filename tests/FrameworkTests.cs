@@ -75,12 +75,13 @@ namespace MeldaVik.Tests
         [Fact]
         public void OnlyPersistentTimersOutliveASceneLoad()
         {
+            Game.Start();
             int persistent = 0, plain = 0;
             Timer kept = TimeManager.Instance.RegisterTimer(0.5f, () => persistent++, persistent: true);
             Timer dropped = TimeManager.Instance.RegisterTimer(0.5f, () => plain++);
             World.Step(0.1f);
 
-            World.LoadEmptyScene();
+            UnityEngine.SceneManagement.SceneManager.LoadScene("Menu_UI");
             World.Step(1.1f);
 
             Assert.Equal(2, persistent);

@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 
 namespace MeldaVik.Tests
 {
@@ -8,7 +7,6 @@ namespace MeldaVik.Tests
     internal static class World
     {
         public const float Frame = 1f / 60f;
-        private static bool _emptySceneAdded;
 
         public static void Step(float seconds)
         {
@@ -31,16 +29,6 @@ namespace MeldaVik.Tests
                 PlayerLoop.Step(Frame);
                 System.Threading.Thread.Sleep(1);
             }
-        }
-
-        public static void LoadEmptyScene()
-        {
-            if (!_emptySceneAdded)
-            {
-                SceneManager.AddScene("Empty", () => { });
-                _emptySceneAdded = true;
-            }
-            SceneManager.LoadScene("Empty");
         }
     }
 }
