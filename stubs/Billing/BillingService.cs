@@ -1,5 +1,4 @@
-// Stands in for the platform's billing service (the app store that sells the real-money products): it lists the products
-// and answers every purchase unpaid; only a test's own MarkPaid call makes the next purchase of a product paid.
+// Stands in for the platform's billing service (the app store selling the real-money products): lists them, answers every purchase unpaid unless a test's own MarkPaid call paid it.
 using System.Collections.Generic;
 
 namespace Billing

@@ -28,7 +28,7 @@ namespace MeldaVik.FiendLegion.Managers
 
         public static void BuyProductID(string productID)
         {
-            if (!BillingService.Purchase(productID) || !_coins.ContainsKey(productID))
+            if (!BillingService.Purchase(productID))
             {
                 UIManager.Instance.LoadAndOpenWindow(StaticStrings.UIPrefab + LocalizationManager.SystemLanguage + "/" + StaticStrings.GetFilePath(FilePath.UI_ConfirmPanel), new PopupArgs("The payment was not completed: nothing was bought.", PopupArgs.ACCEPT));
                 return;

@@ -917,7 +917,7 @@ namespace MeldaVik.FiendLegion.UI
 
             Vector3 initialCardSlotPos = slotGameObject.transform.position;
             GameObject fx = slotGameObject.GetChild("TabHighlightFX2");
-            var main = fx.GetComponentInChildren<ParticleSystem>().main;
+            var main = fx.GetComponentInChildren<ParticleSystem>(true).main;
             main.startColor = slot.Object.Card.tier.colour;
             slotGameObject.GetChild("TabHighlightFX2").SetActive(true);          
 
@@ -927,7 +927,7 @@ namespace MeldaVik.FiendLegion.UI
             var effectInst = FXManager.Instance.AddEffectToPlay(AddToDeckFx, null, false, info);
 
             // Change fx color.
-            var pt = effectInst.Instance.GetComponentInChildren<ParticleSystem>();
+            var pt = effectInst.Instance.GetComponentInChildren<ParticleSystem>(true);
             main = pt.main;
             main.startColor = slot.Object.Card.tier.colour;
 
@@ -1371,6 +1371,7 @@ namespace MeldaVik.FiendLegion.UI
                 PlayerManager.RemoveCards(disenchantDeck.Cards);
                 ClearDeck(disenchantDeck);
                 disenchantDeck.Saved = true;
+                collection = new List<PlayerCards>(PlayerManager.Instance.GetCards());
                 disenchantShardsValue = 0;
                 disenchantShards.text = "+" + disenchantShardsValue;
             }
