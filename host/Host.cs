@@ -4,6 +4,7 @@ using System.Diagnostics;
 using System.Globalization;
 using System.Linq;
 using System.Text;
+using System.Text.RegularExpressions;
 using System.Threading;
 using TMPro;
 using UnityEngine;
@@ -89,7 +90,12 @@ namespace MeldaVik.Host
         // Executes one command line and returns what it printed.
         public static string Run(string command)
         {
-            string[] words = command.Trim().Split(' ', 3, System.StringSplitOptions.RemoveEmptyEntries);
+            // A path with spaces is written in double quotes; TEXT is the rest of the line.
+            string[] words = Regex.Matches(command, "\"([^\"]*)\"|(\\S+)").Select(m => m.Groups[1].Success ? m.Groups[1].Value : m.Groups[2].Value).ToArray();
+            if (words.Length > 3 && words[0] == "type")
+            {
+                words = new[] { words[0], words[1], string.Join(" ", words.Skip(2)) };
+            }
             if (words.Length == 0)
             {
                 return string.Empty;
@@ -112,7 +118,7 @@ namespace MeldaVik.Host
                 return "usage: click|rclick|enter|exit PATH, drag FROM TO, type PATH TEXT, wait SECONDS, show [PATH], quit\n";
             }
             _pointer ??= new PointerEventData(EventSystem.current);
-            GameObject target = GameObject.Find(words[1]);
+            GameObject target = Find(words[1]);
             if (target == null)
             {
                 return "not found: " + words[1] + "\n";
@@ -133,7 +139,7 @@ namespace MeldaVik.Host
                     _pointer.pointerEnter = null;
                     break;
                 case "drag":
-                    GameObject to = words.Length > 2 ? GameObject.Find(words[2]) : null;
+                    GameObject to = words.Length > 2 ? Find(words[2]) : null;
                     if (to == null)
                     {
                         return "not found: " + (words.Length > 2 ? words[2] : "TO") + "\n";
@@ -154,6 +160,19 @@ namespace MeldaVik.Host
                     return "unknown command: " + words[0] + "\n";
             }
             return string.Empty;
+        }
+
+        // A path as GameObject.Find takes it; "PATH[N]" is the N-th (from 0) of the same-named children there.
+        private static GameObject Find(string path)
+        {
+            Match indexed = Regex.Match(path, @"^(.*)/([^/]+)\[(\d+)\]$");
+            if (!indexed.Success)
+            {
+                return GameObject.Find(path);
+            }
+            GameObject parent = GameObject.Find(indexed.Groups[1].Value);
+            return parent?.transform.Cast<Transform>().Where(t => t.name == indexed.Groups[2].Value)
+                .Select(t => t.gameObject).ElementAtOrDefault(int.Parse(indexed.Groups[3].Value));
         }
 
         // As with a mouse: the object the pointer leaves gets exit, the new one enter.

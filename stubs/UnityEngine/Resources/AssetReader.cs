@@ -110,6 +110,14 @@ namespace UnityEngine
                     case "children":
                         foreach (JObject c in p.Value)
                         {
+                            if (c["prefab"] != null)
+                            {
+                                // A nested prefab: a copy of that prefab's tree, its own references kept inside it.
+                                GameObject nested = Cloner.CloneTree(Resources.Load<GameObject>((string)c["prefab"]), new Dictionary<Object, Object>());
+                                nested.transform.SetParent(go.transform, false);
+                                nested.activeField = c["active"] == null || (bool)c["active"];
+                                continue;
+                            }
                             Build(c, go.transform, null, fields);
                         }
                         break;
