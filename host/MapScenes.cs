@@ -8,7 +8,7 @@ namespace MeldaVik.Host
         // Map scene name (Configs/Maps) -> its board prefab and the cells of the Left and Right hero towers.
         public static void Register()
         {
-            UnityEngine.SceneManagement.SceneManager.AddScene("Map_01", () => Build("Prefabs/Maps/Map_01", 30, 35));
+            UnityEngine.SceneManagement.SceneManager.AddScene("Map_01", () => Build("Prefabs/Maps/Map_01", 39, 45));
         }
 
         private static void Build(string board, int leftHero, int rightHero)

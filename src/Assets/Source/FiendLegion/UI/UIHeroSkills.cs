@@ -60,15 +60,6 @@ namespace MeldaVik.FiendLegion.UI
         {
             base.OnOpen(message);
             AddHandlers();
-            foreach (HeroSkillSlot slot in slots)
-            {
-                Destroy(slot.gameObject);
-            }
-            slots.Clear();
-            skillSlot.SetActive(true);
-
-            selectedSkill = 0;
-            currentSkill = 1;
 
             List<int> messageData = message as List<int>;
             Card heroCfg = AssetManager.Heroes[(ushort)messageData[0]];
@@ -91,6 +82,15 @@ namespace MeldaVik.FiendLegion.UI
         public void SetHero(Card hero)
         {
             viewedHero = hero;
+            foreach (HeroSkillSlot slot in slots)
+            {
+                Destroy(slot.gameObject);
+            }
+            slots.Clear();
+            skillSlot.SetActive(true);
+
+            selectedSkill = 0;
+            currentSkill = 1;
 
             TextMeshProHelper.Localize(heroTitle, hero.Name);
             heroDisplay.sprite = hero.UnitTexture;
