@@ -70,7 +70,7 @@ namespace UnityEngine
                         {
                             t ??= Assembly.Load(AssemblyName.GetAssemblyName(dll)).GetType(name);
                         }
-                        catch (BadImageFormatException)
+                        catch (Exception e) when (e is BadImageFormatException || e is FileNotFoundException)
                         {
                         }
                     }

@@ -40,7 +40,7 @@ namespace MeldaVik.FiendLegion.Skill
                     var buff = Buff.GetBuff(target, this);
                     if (buff != null)
                     {
-                        buff.duration = Turns;
+                        buff.duration = (byte)(Turns * 2);
                         continue;
                     }
                 }

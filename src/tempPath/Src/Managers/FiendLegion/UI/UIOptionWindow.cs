@@ -134,7 +134,7 @@ namespace MeldaVik.FiendLegion.UI
             float volume = optionMusic.slider.value / optionMusic.slider.maxValue;
 
             AudioListener.volume = volume;
-            optionMusic.value.text = volume * 100 + "%";
+            optionMusic.value.text = Mathf.Round(volume * 100) + "%";
         }
 
         public void SetSoundVolume()
@@ -142,7 +142,7 @@ namespace MeldaVik.FiendLegion.UI
             float volume = optionSound.slider.value / optionSound.slider.maxValue;
 
             AudioListener.volume = volume;
-            optionSound.value.text = volume * 100 + "%";
+            optionSound.value.text = Mathf.Round(volume * 100) + "%";
         }
 
         public void SetQuality()
