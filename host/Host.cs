@@ -123,6 +123,12 @@ namespace MeldaVik.Host
             {
                 return "not found: " + words[1] + "\n";
             }
+            // As with a mouse, an object whose collider is off is not hit.
+            Collider collider = target.GetComponent<Collider>();
+            if (collider != null && !collider.enabled)
+            {
+                return "not hit: " + words[1] + "\n";
+            }
             switch (words[0])
             {
                 case "click":

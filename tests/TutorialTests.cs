@@ -97,13 +97,13 @@ namespace MeldaVik.Tests
                 Assert.True(On(52).Hp < On(52).MaxHp);
                 Game.Do("click " + Mask);
                 Expect("HealOrAttack");
-                Game.Do("click Board/cell_51");
+                Game.Do("click " + Name(51));
                 Expect("MagicCostMana");
-                Game.Do("click Board/cell_52");
+                Game.Do("click " + Name(52));
                 Expect("");
                 World.Until(() => On(52).Hp == On(52).MaxHp, 5, "the villager healed");
-                Game.Do("click Board/cell_52");
-                Game.Do("click Board/cell_43");
+                Game.Do("click " + Name(52));
+                Game.Do("click " + Name(43));
                 Expect("MoveHeroAgain");
                 Game.Do("drag Tower(Clone) Board/cell_41");
                 Expect("SelectCard");
@@ -112,7 +112,7 @@ namespace MeldaVik.Tests
                 Place(43);
                 Expect("");
                 Game.Do("click Board/cell_43");
-                Game.Do("click Board/cell_53");
+                Game.Do("click " + Name(53));
                 Expect("EndTurnAgain");
 
                 // Round 4: DumbBot moves its tower 45 to 55; the axeman finishes it
