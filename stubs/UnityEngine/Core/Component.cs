@@ -14,11 +14,8 @@ namespace UnityEngine
         public Transform transform => gameObjectField.transformField;
 
         public T GetComponent<T>() => gameObjectField.GetComponent<T>();
-        public Component GetComponent(Type type) => gameObjectField.GetComponent(type);
         public T[] GetComponents<T>() => gameObjectField.GetComponents<T>();
-        public T GetComponentInChildren<T>(bool includeInactive = false) => gameObjectField.GetComponentInChildren<T>(includeInactive);
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) => gameObjectField.GetComponentsInChildren<T>(includeInactive);
-        public T GetComponentInParent<T>() => gameObjectField.GetComponentInParent<T>();
     }
 
     public class Behaviour : Component
@@ -143,11 +140,5 @@ namespace UnityEngine
             }
             return PlayerLoop.Start(this, routine);
         }
-
-        public void StopCoroutine(Coroutine routine) => PlayerLoop.StopCoroutines(this, c => c == routine);
-
-        public void StopCoroutine(IEnumerator routine) => PlayerLoop.StopCoroutines(this, c => c.root == routine);
-
-        public void StopAllCoroutines() => PlayerLoop.StopCoroutines(this);
     }
 }

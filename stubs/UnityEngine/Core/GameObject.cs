@@ -173,18 +173,6 @@ namespace UnityEngine
 
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) => Tree(includeInactive).SelectMany(g => g.components.OfType<T>()).ToArray();
 
-        public T GetComponentInParent<T>()
-        {
-            for (Transform t = transformField; t != null; t = t.parentField)
-            {
-                if (t.gameObject.ActiveChain && t.gameObject.GetComponent(typeof(T)) is Component c)
-                {
-                    return (T)(object)c;
-                }
-            }
-            return default(T);
-        }
-
         // This object and its descendants, depth first; the inactive ones only if asked.
         IEnumerable<GameObject> Tree(bool includeInactive)
         {

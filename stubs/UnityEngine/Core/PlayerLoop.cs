@@ -35,7 +35,6 @@ namespace UnityEngine
     public sealed class Coroutine : YieldInstruction
     {
         internal MonoBehaviour owner;
-        internal IEnumerator root;
         internal readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
         internal object wait;
         internal float resumeAt;
@@ -113,18 +112,18 @@ namespace UnityEngine
 
         internal static Coroutine Start(MonoBehaviour owner, IEnumerator routine)
         {
-            Coroutine c = new Coroutine { owner = owner, root = routine };
+            Coroutine c = new Coroutine { owner = owner };
             c.stack.Push(routine);
             coroutines.Add(c);
             c.Advance();
             return c;
         }
 
-        internal static void StopCoroutines(MonoBehaviour owner, Func<Coroutine, bool> which = null)
+        internal static void StopCoroutines(MonoBehaviour owner)
         {
             foreach (Coroutine c in coroutines)
             {
-                if (c.owner == (object)owner && (which == null || which(c)))
+                if (c.owner == (object)owner)
                 {
                     c.done = true;
                 }

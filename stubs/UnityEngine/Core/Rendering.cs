@@ -20,7 +20,6 @@ namespace UnityEngine
 
         public Vector2 mainTextureScale { get; set; } = new Vector2(1, 1);
         public void SetColor(string name, Color value) => colors[name] = value;
-        public Color GetColor(string name) => colors.TryGetValue(name, out Color c) ? c : Color.white;
         public void SetTextureOffset(string name, Vector2 value) => offsets[name] = value;
     }
 
@@ -29,7 +28,6 @@ namespace UnityEngine
         public TextAsset(string text) { this.text = text; }
 
         public string text { get; }
-        public byte[] bytes => System.Text.Encoding.UTF8.GetBytes(text);
     }
 
     public class Renderer : Component
@@ -150,11 +148,9 @@ namespace UnityEngine
     public class AudioSource : Behaviour
     {
         public AudioClip clip { get; set; }
-        public float volume { get; set; } = 1;
         public bool isPlaying { get; private set; }
 
         public void Play() => isPlaying = clip != null;
-        public void Stop() => isPlaying = false;
         public void PlayOneShot(AudioClip clip, float volumeScale = 1) { }
     }
 

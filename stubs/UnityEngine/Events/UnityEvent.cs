@@ -45,8 +45,6 @@ namespace UnityEngine.Events
         [NonSerialized] readonly List<UnityAction> calls = new List<UnityAction>();
 
         public void AddListener(UnityAction call) => calls.Add(call);
-        public void RemoveListener(UnityAction call) => calls.Remove(call);
-        public void RemoveAllListeners() => calls.Clear();
 
         public void Invoke()
         {
@@ -64,21 +62,11 @@ namespace UnityEngine.Events
     [Serializable]
     public class UnityEvent<T0> : UnityEventBase
     {
-        [NonSerialized] readonly List<UnityAction<T0>> calls = new List<UnityAction<T0>>();
-
-        public void AddListener(UnityAction<T0> call) => calls.Add(call);
-        public void RemoveListener(UnityAction<T0> call) => calls.Remove(call);
-        public void RemoveAllListeners() => calls.Clear();
-
         public void Invoke(T0 arg0)
         {
             foreach (PersistentCall p in persistent.ToArray())
             {
                 p.Invoke(arg0, true);
-            }
-            foreach (UnityAction<T0> call in calls.ToArray())
-            {
-                call(arg0);
             }
         }
     }

@@ -53,7 +53,6 @@ namespace UnityEngine
             return JsonConvert.DeserializeObject<T>(json, settings);
         }
 
-        public static void FromJsonOverwrite(string json, object objectToOverwrite) => JsonConvert.PopulateObject(json, objectToOverwrite, settings);
     }
 
     public static class PlayerPrefs

@@ -21,24 +21,18 @@ namespace UnityEngine.SceneManagement
     public struct Scene
     {
         public string name { get; internal set; }
-        public int buildIndex { get; internal set; }
     }
 
     public static class SceneManager
     {
         static readonly List<(string name, Action build)> scenes = new List<(string, Action)>();
-        static Scene active = new Scene { name = "", buildIndex = -1 };
 
         public static event UnityAction<Scene, LoadSceneMode> sceneLoaded;
 
         // Stand-in only: the host's table of scenes; the index is the order of registration.
         public static void AddScene(string name, Action build) => scenes.Add((name, build));
 
-        public static Scene GetActiveScene() => active;
-
         public static void LoadScene(string sceneName) => Load(Index(sceneName));
-
-        public static void LoadScene(int sceneBuildIndex) => Load(sceneBuildIndex);
 
         // Loads a frame later, and only once allowSceneActivation is set.
         public static AsyncOperation LoadSceneAsync(string sceneName)
@@ -85,9 +79,8 @@ namespace UnityEngine.SceneManagement
             {
                 Object.DestroyImmediate(root);
             }
-            active = new Scene { name = scenes[index].name, buildIndex = index };
             scenes[index].build();
-            sceneLoaded?.Invoke(active, LoadSceneMode.Single);
+            sceneLoaded?.Invoke(new Scene { name = scenes[index].name }, LoadSceneMode.Single);
         }
     }
 }

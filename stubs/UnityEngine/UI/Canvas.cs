@@ -6,7 +6,6 @@ namespace UnityEngine
     public class Canvas : Behaviour
     {
         public bool overrideSorting;
-        public int sortingOrder;
     }
 
     public class CanvasGroup : Behaviour
