@@ -16,11 +16,6 @@ namespace MeldaVik.Tests
         private const string W = Game.Menu + "/UIMultiplayerWindow/";
         private const string Pack = "Managers/BaseUI/PackOpenPanel";
 
-        private static string Text(string path)
-        {
-            return GameObject.Find(path).GetComponent<TextMeshProUGUI>().text;
-        }
-
         private static string At(int i)
         {
             return D + "Left/Collection/card_" + i.ToString("D2");
@@ -29,7 +24,7 @@ namespace MeldaVik.Tests
         // The copies left that the collection shows on the i-th card of the page.
         private static int Count(int i)
         {
-            return int.Parse(Text(At(i) + "/Quantity/Text"));
+            return int.Parse(Game.Text(At(i) + "/Quantity/Text"));
         }
 
         // The page's card that shows the given card.
@@ -40,7 +35,7 @@ namespace MeldaVik.Tests
 
         private static int Size()
         {
-            return int.Parse(Text(D + "Side/Cards/Size").Split('/')[0]);
+            return int.Parse(Game.Text(D + "Side/Cards/Size").Split('/')[0]);
         }
 
         // Clicks the page's cards that have copies left until the deck takes the given slots.
@@ -81,17 +76,17 @@ namespace MeldaVik.Tests
             int spare = Enumerable.Range(0, 12).First(i => Count(i) > 0);
             int copies = Count(spare);
             Game.Do("click " + At(spare));
-            Assert.Equal("Your deck is full.", Text(D + "Left/DeckWarning"));
-            Assert.Equal("20/20", Text(D + "Side/Cards/Size"));
+            Assert.Equal("Your deck is full.", Game.Text(D + "Left/DeckWarning"));
+            Assert.Equal("20/20", Game.Text(D + "Side/Cards/Size"));
             Assert.Equal(copies, Count(spare));
 
             Game.Do("click " + D + "Side/Cards/View/Content/card_slot_00");
-            Assert.Equal("19/20", Text(D + "Side/Cards/Size"));
+            Assert.Equal("19/20", Game.Text(D + "Side/Cards/Size"));
             string name = "Deck " + System.DateTime.Now.Ticks % 100000;
             Game.Do("type " + D + "Side/Cards/Name " + name);
             Game.Do("click " + D + "Side/Cards/Save");
-            World.Until(() => GameObject.Find(D + "Side/Decks/New") != null && Text(slot + "/Name") == name, 10, "the saved deck");
-            Assert.Equal("19/20", Text(slot + "/Size"));
+            World.Until(() => GameObject.Find(D + "Side/Decks/New") != null && Game.Text(slot + "/Name") == name, 10, "the saved deck");
+            Assert.Equal("19/20", Game.Text(slot + "/Size"));
             Game.Do("click " + D + "Close");
 
             // The match-setup window's deck slot asks the server for the next deck: the saved one comes back as it was kept.
@@ -101,11 +96,11 @@ namespace MeldaVik.Tests
             Game.Do("click " + Game.Menu + "/Buttons/Play");
             try
             {
-                for (int i = 0; i <= decks && Text(W + "Deck/Name") != name; i++)
+                for (int i = 0; i <= decks && Game.Text(W + "Deck/Name") != name; i++)
                 {
                     NextDeck();
                 }
-                Assert.Equal("19/20", Text(W + "Deck/Size"));
+                Assert.Equal("19/20", Game.Text(W + "Deck/Size"));
                 DeckInfo kept = JsonUtility.FromJson<DeckReturnData>(answers.Last()).Decks[0];
                 Assert.Equal(name, kept.Name);
                 Assert.Equal(19, kept.Cards.Sum(c => c.Quantity));
@@ -137,20 +132,20 @@ namespace MeldaVik.Tests
             {
                 Game.Do("click " + D + "Left/Tabs/Common");
                 // 13 unlocked Common cards at 12 a page (1920x1080): the 13th is alone on page 2.
-                Assert.Equal("1 / 2", Text(D + "Left/Page"));
+                Assert.Equal("1 / 2", Game.Text(D + "Left/Page"));
                 Assert.Null(GameObject.Find(D + "Left/PreviousPage"));
                 Game.Do("click " + D + "Left/NextPage");
-                Assert.Equal("2 / 2", Text(D + "Left/Page"));
-                Assert.Equal("Squire", Text(At(0) + "/Title"));
+                Assert.Equal("2 / 2", Game.Text(D + "Left/Page"));
+                Assert.Equal("Squire", Game.Text(At(0) + "/Title"));
                 Assert.Null(GameObject.Find(At(1)));
                 Assert.Null(GameObject.Find(D + "Left/NextPage"));
                 Game.Do("click " + D + "Left/PreviousPage");
-                Assert.Equal("1 / 2", Text(D + "Left/Page"));
+                Assert.Equal("1 / 2", Game.Text(D + "Left/Page"));
                 Game.Do("click " + D + "Left/Tabs/Rare");
-                Assert.Equal("1 / 1", Text(D + "Left/Page"));
+                Assert.Equal("1 / 1", Game.Text(D + "Left/Page"));
                 Assert.NotNull(GameObject.Find(D + "Left/Tabs/Rare/Highlight"));
                 Assert.Null(GameObject.Find(D + "Left/Tabs/Common/Highlight"));
-                Assert.Equal("Venom", Text(At(0) + "/Title"));
+                Assert.Equal("Venom", Game.Text(At(0) + "/Title"));
 
                 // A card's details open on a right click and close with the mask.
                 Game.Do("rclick " + At(0));
@@ -161,7 +156,7 @@ namespace MeldaVik.Tests
 
                 // In the starter deck, without saving: copies go in and out of the collection; an Epic card takes two slots.
                 Game.Do("click " + D + "Side/Decks/View/Content/deck_slot_00");
-                string before = Text(D + "Side/Cards/Size");
+                string before = Game.Text(D + "Side/Cards/Size");
                 int card = Enumerable.Range(0, 12).First(i => Count(i) > 0);
                 int copies = Count(card);
                 Game.Do("click " + At(card));
@@ -190,7 +185,7 @@ namespace MeldaVik.Tests
                 // Leaving through Done discards the changes.
                 Game.Do("click " + D + "Side/Cards/Done");
                 Game.Do("click " + D + "Side/Cards/DoneSlider/Discard");
-                Assert.Equal(before, Text(D + "Side/Decks/View/Content/deck_slot_00/Size"));
+                Assert.Equal(before, Game.Text(D + "Side/Decks/View/Content/deck_slot_00/Size"));
             }
             finally
             {
@@ -216,20 +211,20 @@ namespace MeldaVik.Tests
                     Card c = GameObject.Find(At(i)).GetComponent<CardInDeckController>().Card;
                     worth += c.ManaCost + c.tier.level * c.tier.level * c.tier.level;
                     Game.Do("click " + At(i));
-                    Assert.Equal("+" + worth, Text(D + "Side/Disenchant/Shards"));
+                    Assert.Equal("+" + worth, Game.Text(D + "Side/Disenchant/Shards"));
                 }
                 Game.Do("click " + D + "Side/Disenchant/View/Content/card_slot_00");
                 Game.Do("click " + At(cards[0]));
-                Assert.Equal("+" + worth, Text(D + "Side/Disenchant/Shards"));
+                Assert.Equal("+" + worth, Game.Text(D + "Side/Disenchant/Shards"));
 
                 uint shards = player.Shards;
                 int collection = player.CollectionSize;
                 Game.Do("click " + D + "Side/Disenchant/Disenchant");
                 World.Until(() => GameObject.Find(Pack + "/Shard(Clone)") != null, 10, "the disenchanted shards");
-                Assert.Equal(worth.ToString(), Text(Pack + "/Shard(Clone)/Text"));
+                Assert.Equal(worth.ToString(), Game.Text(Pack + "/Shard(Clone)/Text"));
                 Assert.Equal(shards + (uint)worth, player.Shards);
                 Assert.Equal(collection - 2, player.CollectionSize);
-                Assert.Equal("+0", Text(D + "Side/Disenchant/Shards"));
+                Assert.Equal("+0", Game.Text(D + "Side/Disenchant/Shards"));
                 ClosePackPanel();
 
                 // Craft: a card and the staked shards come back as a new card.
@@ -237,7 +232,7 @@ namespace MeldaVik.Tests
                 Game.Do("click " + D + "PreviousPanel");
                 int card = Enumerable.Range(0, 12).First(i => Count(i) > 0);
                 int copies = Count(card);
-                uint stake = uint.Parse(Text(D + "Side/Craft/Stake"));
+                uint stake = uint.Parse(Game.Text(D + "Side/Craft/Stake"));
                 shards = player.Shards;
                 Game.Do("click " + At(card));
                 Game.Do("click " + D + "Side/Craft/Craft");
@@ -245,7 +240,7 @@ namespace MeldaVik.Tests
                 Assert.Equal(shards - stake, player.Shards);
                 Assert.Equal(collection - 2, player.CollectionSize);
                 Card config = GameObject.Find(At(card)).GetComponent<CardInDeckController>().Card;
-                Assert.Equal(copies - (Text(Pack + "/Card(Clone)/Title") == config.Name ? 0 : 1), Count(card));
+                Assert.Equal(copies - (Game.Text(Pack + "/Card(Clone)/Title") == config.Name ? 0 : 1), Count(card));
                 ClosePackPanel();
             }
             finally

@@ -31,11 +31,23 @@ namespace MeldaVik.Tests
             return printed;
         }
 
+        public static string Text(string path)
+        {
+            return GameObject.Find(path).GetComponent<TMPro.TextMeshProUGUI>().text;
+        }
+
+        // Posts a server's answer as NetworkManager receives it from the socket.
+        public static void Post(FiendLegion.Miscs.NetworkMessageType type, string content)
+        {
+            MessagingSystem.MessageManager.AddMessage(new FiendLegion.Messages.NetworkMessage { MessageType = type, Content = content });
+            World.Step(0.1f);
+        }
+
         // Waits for the confirm panel, returns its message and presses its OK/Yes button.
         public static string Answer(string button = "Accept/OK")
         {
             World.Until(() => GameObject.Find(Confirm) != null, 10, "the confirm panel");
-            string message = GameObject.Find(Confirm + "/Box/Message").GetComponent<TMPro.TextMeshProUGUI>().text;
+            string message = Text(Confirm + "/Box/Message");
             Do("click " + Confirm + "/Box/" + button);
             return message;
         }

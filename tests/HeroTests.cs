@@ -17,11 +17,6 @@ namespace MeldaVik.Tests
         private const string W = Game.Menu + "/UIMultiplayerWindow/";
         private const string H = "Managers/BaseUI/UIHeroSkills/";
 
-        private static string Text(string path)
-        {
-            return GameObject.Find(path).GetComponent<TextMeshProUGUI>().text;
-        }
-
         private static string Slot(int i)
         {
             return H + "Skills/SkillSlot(Clone)[" + i + "]";
@@ -31,12 +26,6 @@ namespace MeldaVik.Tests
         {
             Transform slot = GameObject.Find(H + "Skills").transform.Cast<Transform>().Where(t => t.name == "SkillSlot(Clone)").ElementAt(i);
             return slot.Find("Selected").gameObject.activeSelf;
-        }
-
-        private static void Post(NetworkMessageType type, string content)
-        {
-            MessageManager.AddMessage(new NetworkMessage { MessageType = type, Content = content });
-            World.Step(0.1f);
         }
 
         private static void OpenHeroWindow()
@@ -65,10 +54,10 @@ namespace MeldaVik.Tests
             OpenHeroWindow();
             try
             {
-                Assert.Equal(hero.Config.Name, Text(H + "Hero/Title"));
+                Assert.Equal(hero.Config.Name, Game.Text(H + "Hero/Title"));
                 Assert.True(Equipped(skill - 1));
                 // The third skill needs level 3: it is locked and can't be equipped below that.
-                if (int.Parse(Text(H + "Hero/Level")) < 3)
+                if (int.Parse(Game.Text(H + "Hero/Level")) < 3)
                 {
                     Assert.Contains("Locked\n      Level \"Lv 3\"", Game.Do("show " + H + "Skills"));
                     Game.Do("click " + Slot(2));
@@ -120,10 +109,10 @@ namespace MeldaVik.Tests
                 Assert.Contains("Name \"" + colour + "\"\n    Highlight", Game.Do("show " + W + "ColourPopup/Colours"));
                 Game.Do("click " + W + "ColourPopup/Colours/ColourSlot(Clone)[" + (int)other + "]");
                 World.Until(() => player.colour == other, 10, "the new colour");
-                Assert.Equal(other.ToString(), Text(W + "Colour/Name"));
+                Assert.Equal(other.ToString(), Game.Text(W + "Colour/Name"));
                 Game.Do("click " + W + "Colour");
                 Game.Do("click " + W + "ColourPopup/Colours/ColourSlot(Clone)[" + (int)colour + "]");
-                World.Until(() => player.colour == colour && Text(W + "Colour/Name") == colour.ToString(), 10, "the colour back");
+                World.Until(() => player.colour == colour && Game.Text(W + "Colour/Name") == colour.ToString(), 10, "the colour back");
 
                 // The deck slot asks the server for the next deck; the empty one is refused for a match.
                 for (int i = 0; i <= decks && player.ChosenDeck.Size > 0; i++)
@@ -132,7 +121,7 @@ namespace MeldaVik.Tests
                     Game.Do("click " + W + "Deck");
                     World.Until(() => player.ChosenDeck != deck, 10, "the next deck");
                 }
-                Assert.Equal("0/20", Text(W + "Deck/Size"));
+                Assert.Equal("0/20", Game.Text(W + "Deck/Size"));
                 Game.Do("click " + W + "QuickMatch");
                 Assert.Equal("You cannot play with an empty deck.", Game.Answer());
                 Assert.Null(GameObject.Find("Managers/BaseUI/P_MatchingPanel"));
@@ -163,11 +152,11 @@ namespace MeldaVik.Tests
                 // The Archmage (not owned) costs 300 shards: with 299 (the shards the window reads) the hire is refused.
                 player.Shards = 299;
                 Game.Do("click " + H + "Heroes/Archmage");
-                Assert.Equal("Archmage", Text(H + "Hero/Title"));
+                Assert.Equal("Archmage", Game.Text(H + "Hero/Title"));
                 // Its three skills are laid out in place of the owned hero's.
                 Assert.Equal(new[] { true, true, true }, GameObject.Find(H + "Skills").transform.Cast<Transform>()
                     .Where(t => t.name == "SkillSlot(Clone)").Select(t => t.gameObject.activeSelf));
-                Assert.Equal("300", Text(H + "Hire/Price"));
+                Assert.Equal("300", Game.Text(H + "Hire/Price"));
                 Assert.Equal(Color.red, GameObject.Find(H + "Hire/Price").GetComponent<TextMeshProUGUI>().color);
                 Game.Do("click " + H + "Hire/Button");
                 World.Step(0.5f);
@@ -182,13 +171,13 @@ namespace MeldaVik.Tests
                 Assert.NotEqual(Color.red, GameObject.Find(H + "Hire/Price").GetComponent<TextMeshProUGUI>().color);
 
                 // The server's answers to a hire: the purchase, then the hero now chosen.
-                Post(NetworkMessageType.Purchase, "{\"Code\":1,\"Items\":[{\"Type\":3,\"ItemID\":101,\"Name\":\"\",\"Price\":0,\"Currency\":0}],\"Quantities\":[1],\"Costs\":[300]}");
-                Post(NetworkMessageType.Hero, "{\"Code\":4,\"HeroID\":101,\"Skill\":1,\"Skin\":0,\"XP\":0}");
+                Game.Post(NetworkMessageType.Purchase, "{\"Code\":1,\"Items\":[{\"Type\":3,\"ItemID\":101,\"Name\":\"\",\"Price\":0,\"Currency\":0}],\"Quantities\":[1],\"Costs\":[300]}");
+                Game.Post(NetworkMessageType.Hero, "{\"Code\":4,\"HeroID\":101,\"Skill\":1,\"Skin\":0,\"XP\":0}");
                 Assert.True(player.OwnsHero(101));
                 Assert.Equal(0u, player.Shards);
                 Assert.Null(GameObject.Find(H + "Hire"));
                 Assert.Equal(101, player.chosenHero);
-                Assert.Equal("Archmage", Text(W + "Hero/Name"));
+                Assert.Equal("Archmage", Game.Text(W + "Hero/Name"));
             }
             finally
             {
@@ -196,7 +185,7 @@ namespace MeldaVik.Tests
                 player.Shards = shards;
                 // The server still has the hero chosen before: asked to choose it, it answers and the slot follows.
                 NetworkManager.SendNetWorkMessage(new HeroInfo(1, chosen, 0, 0), NetworkMessageType.Hero);
-                World.Until(() => player.chosenHero == chosen && Text(W + "Hero/Name") == player.Heroes[chosen].Config.Name, 10, "the chosen hero");
+                World.Until(() => player.chosenHero == chosen && Game.Text(W + "Hero/Name") == player.Heroes[chosen].Config.Name, 10, "the chosen hero");
                 CloseWindows();
             }
         }

@@ -14,21 +14,10 @@ namespace MeldaVik.Tests
         private const string O = Game.Menu + "/UIOptionWindow/";
         private const string Popup = "Managers/BaseUI/P_FriendPopup(Clone)";
 
-        private static string Text(string path)
-        {
-            return GameObject.Find(path).GetComponent<TextMeshProUGUI>().text;
-        }
-
         private static void Choose(string dropdown, int item)
         {
             Game.Do("click " + O + dropdown);
             Game.Do("click " + O + dropdown + "/DropdownList/Item" + item);
-        }
-
-        private static void Post(NetworkMessageType type, string content)
-        {
-            MessageManager.AddMessage(new NetworkMessage { MessageType = type, Content = content });
-            World.Step(0.1f);
         }
 
         [Fact]
@@ -48,13 +37,13 @@ namespace MeldaVik.Tests
 
                 // Volume in per cent of the slider, where it is pressed.
                 Game.Do("click " + O + "Music/Background");
-                Assert.Equal("50%", Text(O + "Music/Value"));
+                Assert.Equal("50%", Game.Text(O + "Music/Value"));
                 Assert.Equal(0.5f, AudioListener.volume);
                 Game.Do("click " + O + "Sound/Label");
-                Assert.Equal("0%", Text(O + "Sound/Value"));
+                Assert.Equal("0%", Game.Text(O + "Sound/Value"));
                 Assert.Equal(0f, AudioListener.volume);
                 GameObject.Find(O + "Music").GetComponent<Slider>().value = 30;
-                Assert.Equal("30%", Text(O + "Music/Value"));
+                Assert.Equal("30%", Game.Text(O + "Music/Value"));
 
                 Game.Do("click " + O + "FullScreen");
                 Assert.Equal(!fullScreen, Screen.fullScreen);
@@ -87,26 +76,26 @@ namespace MeldaVik.Tests
             Game.Start();
             SocialManager social = GameObject.Find("Social").GetComponent<SocialManager>();
             int count = social.Notifications;
-            Post(NetworkMessageType.Friend, "{\"Code\":3,\"FriendID\":77,\"Name\":\"Ann\"}");
-            Assert.Equal("Ann wants to be your friend.", Text(Popup + "/Box/Message"));
+            Game.Post(NetworkMessageType.Friend, "{\"Code\":3,\"FriendID\":77,\"Name\":\"Ann\"}");
+            Assert.Equal("Ann wants to be your friend.", Game.Text(Popup + "/Box/Message"));
             Assert.NotNull(GameObject.Find(Popup + "/Box/Answer/Decline"));
             Assert.Contains("Notification\n      Value \"" + (count + 1) + "\"", Game.Do("show Social"));
 
-            Post(NetworkMessageType.Friend, "{\"Code\":1,\"FriendID\":78,\"Name\":\"Bob\"}");
-            Assert.Equal("Bob is online.", Text(Popup + "/Box/Message"));
+            Game.Post(NetworkMessageType.Friend, "{\"Code\":1,\"FriendID\":78,\"Name\":\"Bob\"}");
+            Assert.Equal("Bob is online.", Game.Text(Popup + "/Box/Message"));
             Assert.Equal(count + 1, social.Notifications);
             Game.Do("click " + Popup + "/Box/Close");
             Assert.Null(GameObject.Find(Popup));
 
-            Post(NetworkMessageType.FriendList, "{\"Code\":1,\"RequestData\":[{\"Code\":3,\"FriendID\":77,\"Name\":\"Ann\"},{\"Code\":3,\"FriendID\":79,\"Name\":\"Cid\"}]}");
+            Game.Post(NetworkMessageType.FriendList, "{\"Code\":1,\"RequestData\":[{\"Code\":3,\"FriendID\":77,\"Name\":\"Ann\"},{\"Code\":3,\"FriendID\":79,\"Name\":\"Cid\"}]}");
             Assert.Equal(count + 3, social.Notifications);
-            Post(NetworkMessageType.FriendList, "{\"Code\":2,\"RequestData\":[]}");
+            Game.Post(NetworkMessageType.FriendList, "{\"Code\":2,\"RequestData\":[]}");
             Assert.Equal(0, social.Notifications);
             Assert.DoesNotContain("Notification", Game.Do("show Social"));
 
-            Post(NetworkMessageType.Friend, "{\"Code\":11,\"FriendID\":77,\"Name\":\"Ann\"}");
+            Game.Post(NetworkMessageType.Friend, "{\"Code\":11,\"FriendID\":77,\"Name\":\"Ann\"}");
             Assert.Equal("A friend request has been sent to Ann.", Game.Answer());
-            Post(NetworkMessageType.Friend, "{\"Code\":-1,\"FriendID\":0,\"Name\":\"Nobody\"}");
+            Game.Post(NetworkMessageType.Friend, "{\"Code\":-1,\"FriendID\":0,\"Name\":\"Nobody\"}");
             Assert.Equal("The specified player could not be found.", Game.Answer());
         }
     }
