@@ -123,9 +123,7 @@ namespace MeldaVik.Host
             {
                 return "not found: " + words[1] + "\n";
             }
-            // As with a mouse, an object whose collider is off is not hit.
-            Collider collider = target.GetComponent<Collider>();
-            if (collider != null && !collider.enabled)
+            if (!Hit(target))
             {
                 return "not hit: " + words[1] + "\n";
             }
@@ -150,7 +148,10 @@ namespace MeldaVik.Host
                     {
                         return "not found: " + (words.Length > 2 ? words[2] : "TO") + "\n";
                     }
-                    Drag(target, to);
+                    if (!Drag(target, to))
+                    {
+                        return "not hit: " + words[2] + "\n";
+                    }
                     break;
                 case "type":
                     TMP_InputField field = target.GetComponent<TMP_InputField>();
@@ -166,6 +167,13 @@ namespace MeldaVik.Host
                     return "unknown command: " + words[0] + "\n";
             }
             return string.Empty;
+        }
+
+        // As with a mouse, an object whose collider is off is not hit.
+        private static bool Hit(GameObject target)
+        {
+            Collider collider = target.GetComponent<Collider>();
+            return collider == null || collider.enabled;
         }
 
         // A path as GameObject.Find takes it; "PATH[N]" is the N-th (from 0) of the same-named children there.
@@ -193,7 +201,10 @@ namespace MeldaVik.Host
                 ExecuteEvents.ExecuteHierarchy(_pointer.pointerEnter, _pointer, ExecuteEvents.pointerExitHandler);
             }
             _pointer.pointerEnter = target;
-            ExecuteEvents.ExecuteHierarchy(target, _pointer, ExecuteEvents.pointerEnterHandler);
+            if (target != null)
+            {
+                ExecuteEvents.ExecuteHierarchy(target, _pointer, ExecuteEvents.pointerEnterHandler);
+            }
         }
 
         private static void Click(GameObject target, PointerEventData.InputButton button)
@@ -206,16 +217,22 @@ namespace MeldaVik.Host
             _pointer.button = PointerEventData.InputButton.Left;
         }
 
-        private static void Drag(GameObject from, GameObject to)
+        // The drop target is hit as the drag ends (beginning a drag may turn colliders on or off).
+        private static bool Drag(GameObject from, GameObject to)
         {
             MoveTo(from);
             _pointer.button = PointerEventData.InputButton.Left;
             _pointer.pointerDrag = ExecuteEvents.ExecuteHierarchy(from, _pointer, ExecuteEvents.beginDragHandler);
             ExecuteEvents.ExecuteHierarchy(from, _pointer, ExecuteEvents.dragHandler);
-            MoveTo(to);
-            ExecuteEvents.ExecuteHierarchy(to, _pointer, ExecuteEvents.dropHandler);
+            bool hit = Hit(to);
+            MoveTo(hit ? to : null);
+            if (hit)
+            {
+                ExecuteEvents.ExecuteHierarchy(to, _pointer, ExecuteEvents.dropHandler);
+            }
             ExecuteEvents.ExecuteHierarchy(_pointer.pointerDrag ?? from, _pointer, ExecuteEvents.endDragHandler);
             _pointer.pointerDrag = null;
+            return hit;
         }
 
         // The screen: the active hierarchy below PATH (or every active root), indented, with each object's texts and values.

@@ -144,9 +144,10 @@ namespace MeldaVik.Tests
                 Assert.Equal(mana - card.Card.ManaCost, Me.Mana);
                 Assert.Contains("Mana</color>: " + Me.Mana, Game.Do("show " + Hud + "Left/Mana"));
 
-                // The CPU drops its cards (a Mana Vault at least) and hands the turn back for round 2.
+                // The CPU drops its cards (a Mana Vault at least, not from its hand) and hands the turn back for round 2.
                 EndTurn();
                 Assert.Contains(Cpu.CardsInField, u => u is CardUnit);
+                Assert.Equal(Cpu.CardsInHand.Count.ToString(), GameManager.GameUI.sideUI[(int)Cpu.UISide].handSizeValue.text);
                 Assert.Contains("Round 2", Game.Do("show " + Hud + "Time"));
 
                 Game.Do("click " + Hud + "Surrender");

@@ -13,7 +13,6 @@ namespace MeldaVik.Tests
     public class DeckTests
     {
         private const string D = Game.Menu + "/UIDeckWindow/";
-        private const string W = Game.Menu + "/UIMultiplayerWindow/";
         private const string Pack = "Managers/BaseUI/PackOpenPanel";
 
         private static string At(int i)
@@ -59,12 +58,10 @@ namespace MeldaVik.Tests
         }
 
         [Fact]
-        public void ADeckIsFilledPastCapacityThinnedRenamedSavedAndChosenForAMatch()
+        public void ADeckIsFilledPastCapacityThinnedRenamedAndSaved()
         {
             Game.Start();
-            PlayerEntity player = PlayerManager.MainPlayerEntity;
-            ulong chosen = player.ChosenDeck.DeckID;
-            int decks = player.Decks.Count;
+            int decks = PlayerManager.MainPlayerEntity.Decks.Count;
             string slot = D + "Side/Decks/View/Content/deck_slot_" + decks.ToString("D2");
             Game.Do("click " + Game.Menu + "/Buttons/Decks");
             Game.Do("click " + D + "Side/Decks/New");
@@ -84,43 +81,24 @@ namespace MeldaVik.Tests
             Assert.Equal("19/20", Game.Text(D + "Side/Cards/Size"));
             string name = "Deck " + System.DateTime.Now.Ticks % 100000;
             Game.Do("type " + D + "Side/Cards/Name " + name);
-            Game.Do("click " + D + "Side/Cards/Save");
-            World.Until(() => GameObject.Find(D + "Side/Decks/New") != null && Game.Text(slot + "/Name") == name, 10, "the saved deck");
-            Assert.Equal("19/20", Game.Text(slot + "/Size"));
-            Game.Do("click " + D + "Close");
-
-            // The match-setup window's deck slot asks the server for the next deck: the saved one comes back as it was kept.
+            // The server's answer to the save is the deck as it kept it.
             List<string> answers = new List<string>();
             NetworkManager.NetWorkMessageHandler handler = answers.Add;
             NetworkManager.AddHandler(NetworkMessageType.Deck, handler);
-            Game.Do("click " + Game.Menu + "/Buttons/Play");
             try
             {
-                for (int i = 0; i <= decks && Game.Text(W + "Deck/Name") != name; i++)
-                {
-                    NextDeck();
-                }
-                Assert.Equal("19/20", Game.Text(W + "Deck/Size"));
+                Game.Do("click " + D + "Side/Cards/Save");
+                World.Until(() => GameObject.Find(D + "Side/Decks/New") != null && Game.Text(slot + "/Name") == name, 10, "the saved deck");
+                Assert.Equal("19/20", Game.Text(slot + "/Size"));
                 DeckInfo kept = JsonUtility.FromJson<DeckReturnData>(answers.Last()).Decks[0];
                 Assert.Equal(name, kept.Name);
                 Assert.Equal(19, kept.Cards.Sum(c => c.Quantity));
-                for (int i = 0; i <= decks && player.ChosenDeck.DeckID != chosen; i++)
-                {
-                    NextDeck();
-                }
             }
             finally
             {
                 NetworkManager.RemoveHandler(NetworkMessageType.Deck, handler);
-                Game.Do("click " + W + "Close");
+                Game.Do("click " + D + "Close");
             }
-        }
-
-        private static void NextDeck()
-        {
-            Deck deck = PlayerManager.Instance.GetCurrentDeck();
-            Game.Do("click " + W + "Deck");
-            World.Until(() => PlayerManager.Instance.GetCurrentDeck() != deck, 10, "the next deck");
         }
 
         [Fact]

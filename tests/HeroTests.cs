@@ -2,9 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using MeldaVik.FiendLegion.Entity;
 using MeldaVik.FiendLegion.Managers;
-using MeldaVik.FiendLegion.Messages;
 using MeldaVik.FiendLegion.Miscs;
-using MeldaVik.MessagingSystem;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
@@ -114,43 +112,40 @@ namespace MeldaVik.Tests
                 Game.Do("click " + W + "ColourPopup/Colours/ColourSlot(Clone)[" + (int)colour + "]");
                 World.Until(() => player.colour == colour && Game.Text(W + "Colour/Name") == colour.ToString(), 10, "the colour back");
 
-                // The deck slot asks the server for the next deck; the empty one is refused for a match.
-                for (int i = 0; i <= decks && player.ChosenDeck.Size > 0; i++)
+                // The deck slot has the server select the player's next deck, after the last the first; the empty one is refused for a match.
+                for (int i = 0; i <= decks; i++)
                 {
-                    Deck deck = player.ChosenDeck;
+                    Deck next = player.Decks[(player.Decks.FindIndex(d => d.DeckID == player.ChosenDeck.DeckID) + 1) % player.Decks.Count];
                     Game.Do("click " + W + "Deck");
-                    World.Until(() => player.ChosenDeck != deck, 10, "the next deck");
+                    World.Until(() => player.ChosenDeck.DeckID == next.DeckID, 10, "the next deck");
+                    Assert.Equal(next.Name, Game.Text(W + "Deck/Name"));
+                    if (next.Size == 0)
+                    {
+                        Game.Do("click " + W + "QuickMatch");
+                        Assert.Equal("You cannot play with an empty deck.", Game.Answer());
+                        Assert.Null(GameObject.Find("Managers/BaseUI/P_MatchingPanel"));
+                    }
                 }
-                Assert.Equal("0/20", Game.Text(W + "Deck/Size"));
-                Game.Do("click " + W + "QuickMatch");
-                Assert.Equal("You cannot play with an empty deck.", Game.Answer());
-                Assert.Null(GameObject.Find("Managers/BaseUI/P_MatchingPanel"));
             }
             finally
             {
-                for (int i = 0; i <= decks && player.ChosenDeck.DeckID != chosen.DeckID; i++)
-                {
-                    Deck deck = player.ChosenDeck;
-                    Game.Do("click " + W + "Deck");
-                    World.Until(() => player.ChosenDeck != deck, 10, "the next deck");
-                }
                 Game.Do("click " + W + "Close");
             }
             Assert.Equal(chosen.DeckID, player.ChosenDeck.DeckID);
         }
 
         [Fact]
-        public void HiringIsRefusedOnShortShardsAndTheServersHireIsApplied()
+        public void AHeroIsHiredThroughTheServerWithTheShardsOfACoupon()
         {
             Game.Start();
             PlayerEntity player = PlayerManager.MainPlayerEntity;
             ushort chosen = player.chosenHero;
-            uint shards = player.Shards;
+            uint coins = player.Coins, shards = player.Shards;
+            bool shopBack = false;
             OpenHeroWindow();
             try
             {
-                // The Archmage (not owned) costs 300 shards: with 299 (the shards the window reads) the hire is refused.
-                player.Shards = 299;
+                // The Archmage (not owned) costs 300 shards, more than a new player has (stubs/GameServer/data.json): no hire.
                 Game.Do("click " + H + "Heroes/Archmage");
                 Assert.Equal("Archmage", Game.Text(H + "Hero/Title"));
                 // Its three skills are laid out in place of the owned hero's.
@@ -158,36 +153,40 @@ namespace MeldaVik.Tests
                     .Where(t => t.name == "SkillSlot(Clone)").Select(t => t.gameObject.activeSelf));
                 Assert.Equal("300", Game.Text(H + "Hire/Price"));
                 Assert.Equal(Color.red, GameObject.Find(H + "Hire/Price").GetComponent<TextMeshProUGUI>().color);
-                Game.Do("click " + H + "Hire/Button");
-                World.Step(0.5f);
-                Assert.False(player.OwnsHero(101));
-                Assert.Equal(299u, player.Shards);
+                Assert.Contains("Button [button off]", Game.Do("show " + H + "Hire"));
+                CloseWindows();
 
-                player.Shards = 300;
-                Game.Do("click " + H + "Heroes/Warlord");
-                Assert.Null(GameObject.Find(H + "Hire"));
+                // The shop's SHARDS coupon gives 500 shards; Play closes the shop, so the hire's answer is the hero window's alone.
+                Game.Do("click " + Game.Menu + "/Buttons/Shop");
+                Game.Do("click " + ShopTests.Shop + "/Tabs/Coupon");
+                Game.Do("type " + ShopTests.Shop + "/Content/Coupon/Code SHARDS");
+                Game.Do("click " + ShopTests.Shop + "/Content/Coupon/Submit");
+                Assert.Empty(ShopTests.OpenedCards());
+                Assert.Equal(shards + 500, player.Shards);
+                OpenHeroWindow();
+                Assert.Null(GameObject.Find(ShopTests.Shop));
                 Game.Do("click " + H + "Heroes/Archmage");
-                Assert.True(GameObject.Find(H + "Hire/Button").GetComponent<Button>().interactable);
                 Assert.NotEqual(Color.red, GameObject.Find(H + "Hire/Price").GetComponent<TextMeshProUGUI>().color);
-
-                // The server's answers to a hire: the purchase, then the hero now chosen.
-                Game.Post(NetworkMessageType.Purchase, "{\"Code\":1,\"Items\":[{\"Type\":3,\"ItemID\":101,\"Name\":\"\",\"Price\":0,\"Currency\":0}],\"Quantities\":[1],\"Costs\":[300]}");
-                Game.Post(NetworkMessageType.Hero, "{\"Code\":4,\"HeroID\":101,\"Skill\":1,\"Skin\":0,\"XP\":0}");
-                Assert.True(player.OwnsHero(101));
-                Assert.Equal(0u, player.Shards);
+                Game.Do("click " + H + "Hire/Button");
+                World.Until(() => player.OwnsHero(101) && player.chosenHero == 101, 10, "the hired hero");
+                World.Step(1);
+                Assert.Equal(shards + 200, player.Shards);
+                Assert.Equal(coins, player.Coins);
+                Assert.Null(GameObject.Find(ShopTests.Panel));
                 Assert.Null(GameObject.Find(H + "Hire"));
-                Assert.Equal(101, player.chosenHero);
                 Assert.Equal("Archmage", Game.Text(W + "Hero/Name"));
             }
             finally
             {
-                player.Heroes.Remove(101);
-                player.Shards = shards;
-                // The server still has the hero chosen before: asked to choose it, it answers and the slot follows.
+                // The server chose the hired hero: asked to choose the one chosen before, it answers and the slot follows.
                 NetworkManager.SendNetWorkMessage(new HeroInfo(1, chosen, 0, 0), NetworkMessageType.Hero);
                 World.Until(() => player.chosenHero == chosen && Game.Text(W + "Hero/Name") == player.Heroes[chosen].Config.Name, 10, "the chosen hero");
                 CloseWindows();
+                // The shop the match setup closed comes back when it closes.
+                shopBack = GameObject.Find(ShopTests.Shop) != null;
+                Game.Do("click " + ShopTests.Shop + "/Close");
             }
+            Assert.True(shopBack);
         }
     }
 }

@@ -61,6 +61,8 @@ namespace MeldaVik.Tests
             Game.Do("click " + Login + "Register/Register");
             Assert.Equal("Registered account successfully.", Game.Answer());
             Assert.True(PlayerManager.MainPlayerEntity.registered);
+            // The player's record is read again from the server: it now bears the alias.
+            World.Until(() => PlayerManager.MainPlayerEntity.Name == alias, 10, "the registered name");
         }
     }
 }

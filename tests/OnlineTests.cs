@@ -124,10 +124,16 @@ namespace MeldaVik.Tests
             World.Until(() => (hand = Regex.Matches(other.Do(Enumerable.Range(0, 3).Select(i => "show \"GameUI(Clone)/Hand/Card " + i + "/Title\"").ToArray()),
                 "Title \"(\\w+)\"").Select(m => m.Groups[1].Value).ToArray()).Length == 3, 10, "their hand");
             int card = Array.FindIndex(hand, title => new[] { "Imp", "Archer", "Villager", "Healer" }.Contains(title));
-            other.Do("click \"GameUI(Clone)/Hand/Card " + card + "\"", "click " + At(target), "click " + At(target), "click \"GameUI(Clone)/EndTurn\"");
+            // Then a Mana Vault, which is not a hand card: their hand here shows one card fewer, not two.
+            int foeHand = GameSession.FoeHandSize;
+            Cell vault = BoardManager.Cells.First(c => c != target && BoardManager.IsDroppable(CardManager.GetCardFromID(47), c, foe.playerID));
+            other.Do("click \"GameUI(Clone)/Hand/Card " + card + "\"", "click " + At(target), "click " + At(target),
+                "click \"GameUI(Clone)/ManaVault\"", "click " + At(vault), "click " + At(vault), "click \"GameUI(Clone)/EndTurn\"");
             World.Until(() => GameManager.MyTurn, 10, "our turn");
             UnitBase theirs = target.GetOccupyingUnit();
             Assert.Equal(foe.playerID, theirs.playerID);
+            Assert.Equal(47, vault.GetOccupyingUnit().Card.cardID);
+            Assert.Equal(foeHand - 1, GameSession.FoeHandSize);
 
             // We place an archer where one step brings it 2 to 3 cells from that unit.
             bool inRange(Cell c) => c.GetOccupyingUnit() == null && Distance(c, target) >= 2 && Distance(c, target) <= 3;

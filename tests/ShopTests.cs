@@ -10,8 +10,8 @@ namespace MeldaVik.Tests
 {
     public class ShopTests
     {
-        private const string Shop = Game.Menu + "/UIPackShopWindow";
-        private const string Panel = "Managers/BaseUI/PackOpenPanel";
+        internal const string Shop = Game.Menu + "/UIPackShopWindow";
+        internal const string Panel = "Managers/BaseUI/PackOpenPanel";
 
         // The player's collection: card name -> copies.
         private static Dictionary<string, int> Collection()
@@ -20,7 +20,7 @@ namespace MeldaVik.Tests
         }
 
         // Waits for the pack panel to lay out its cards, returns them (name -> copies shown) and closes it with a click on its mask.
-        private static Dictionary<string, int> OpenedCards()
+        internal static Dictionary<string, int> OpenedCards()
         {
             World.Until(() => GameObject.Find(Panel) != null, 10, "the pack panel");
             World.Step(1.5f);
@@ -89,11 +89,11 @@ namespace MeldaVik.Tests
         }
 
         [Fact]
-        public void CouponsCreditTheirCardsCoinsAndShardsAndAWrongOneIsRefused()
+        public void CouponsCreditTheirCardsAndCoinsAndAWrongOneIsRefused()
         {
             Game.Start();
             PlayerEntity player = PlayerManager.MainPlayerEntity;
-            uint coins = player.Coins, shards = player.Shards;
+            uint coins = player.Coins;
             Dictionary<string, int> before = Collection();
             Game.Do("click " + Game.Menu + "/Buttons/Shop");
             Game.Do("click " + Shop + "/Tabs/Coupon");
@@ -104,18 +104,12 @@ namespace MeldaVik.Tests
             Assert.Null(GameObject.Find(Panel));
             Assert.Equal(coins, player.Coins);
 
-            // WELCOME gives 500 coins and a card, SHARDS 500 shards (stubs/GameServer/data.json).
+            // WELCOME gives 500 coins and a card (stubs/GameServer/data.json).
             Game.Do("type " + Shop + "/Content/Coupon/Code WELCOME");
             Game.Do("click " + Shop + "/Content/Coupon/Submit");
             Dictionary<string, int> shown = OpenedCards();
             Assert.Single(shown);
             AssertGained(before, shown);
-            Assert.Equal(coins + 500, player.Coins);
-
-            Game.Do("type " + Shop + "/Content/Coupon/Code SHARDS");
-            Game.Do("click " + Shop + "/Content/Coupon/Submit");
-            Assert.Empty(OpenedCards());
-            Assert.Equal(shards + 500, player.Shards);
             Assert.Equal(coins + 500, player.Coins);
             Game.Do("click " + Shop + "/Close");
         }

@@ -19,9 +19,9 @@ namespace MeldaVik.Tests
             PlayerEntity player = PlayerManager.MainPlayerEntity;
             string screen = Game.Do("show " + Info);
 
-            // The server names a guest after its id; the menu shows what the server sent (a registered alias once registered).
-            Assert.Equal("Guest" + player.PlayerID, player.Name);
-            Assert.Matches("Name \"(" + player.Name + "|tester[0-9]+)\"", screen);
+            // The server names a guest after its id (a registered player after the alias); the menu shows what the server sent.
+            Assert.Matches("^(Guest" + player.PlayerID + "|tester[0-9]+)$", player.Name);
+            Assert.Contains("Name \"" + player.Name + "\"", screen);
             Assert.Contains("Value \"" + player.Coins.ToString("N0", System.Globalization.CultureInfo.InvariantCulture) + "\"", screen);
             Assert.True(player.Coins > 0 && player.Shards > 0);
             Assert.Contains("Play", Game.Do("show " + Game.Menu));

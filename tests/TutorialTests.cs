@@ -64,6 +64,9 @@ namespace MeldaVik.Tests
                 Assert.Equal("", Hints());
                 Game.Do("click " + Mask);
                 Expect("SelectCard");
+                // Only the lit cell takes the card: a locked one is not hit.
+                Assert.StartsWith("not hit", Game.Do("drag \"" + UI + "Hand/Card 0\" Board/cell_40"));
+                Assert.Null(On(40));
                 Game.Do("click \"" + UI + "Hand/Card 0\"");
                 Expect("PlaceCard");
                 Assert.Equal(BoardManager.cellMap[41].transform.position, GameObject.Find("CellHighlight(Clone)").transform.position);
@@ -82,6 +85,8 @@ namespace MeldaVik.Tests
                 Expect("DragToMove");
                 Game.Do("drag " + Name(41) + " Board/cell_52");
                 Expect("MovementCost,SelectTarget");
+                // The villager stays selected after its move: the hint asks only for the enemy.
+                Assert.Same(On(52), BoardManager.CurUnit);
                 Game.Do("click Board/cell_43");
                 Expect("MoveHero");
                 Assert.Null(On(43));

@@ -240,9 +240,6 @@ namespace GameServer
                     deck.Cards = cards;
                     break;
                 case Codes.DeckSelect:
-                    // the deck after the one the client has chosen
-                    int index = Player.Decks.IndexOf(deck);
-                    deck = Player.Decks.Count == 0 ? null : Player.Decks[(index + 1) % Player.Decks.Count];
                     if (deck != null)
                     {
                         Player.ChosenDeck = deck.DeckID;

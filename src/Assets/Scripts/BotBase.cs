@@ -298,8 +298,11 @@ public class BotBase : MonoBehaviour
         CardManager.Instance.RemoveCardFromBotHand(_player, cardUnit);
 
         Debug.Log("Dropped " + cardUnit.Name + " @ Cell " + cell.Index + ", mana now = " + _player.Mana);
-        GameSession.FoeHandSize--;
-        GameManager.UpdateFoeHandSize();
+        if (cardUnit.Card.cardID != 47)
+        {
+            GameSession.FoeHandSize--;
+            GameManager.UpdateFoeHandSize();
+        }
     }
 
     protected virtual void UseHeroPower()

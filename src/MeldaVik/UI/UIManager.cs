@@ -95,7 +95,7 @@ namespace MeldaVik.UI
             return window;
         }
 
-        private UIWindow OpenWindow(UIWindow window, object args)
+        public UIWindow OpenWindow(UIWindow window, object args = null)
         {
             if (window.IsExclusive)
             {

@@ -1,4 +1,4 @@
-// Stands in for the Unity engine: reads the JSON form of assets and prefabs (see DESIGN.md "Resources").
+// Stands in for the Unity engine: reads the JSON form of assets and prefabs from Resources/.
 using System;
 using System.Collections;
 using System.Collections.Generic;

@@ -109,7 +109,7 @@ namespace MeldaVik.FiendLegion.Session
                 CardUnit unit = BoardManager.Instance.PlaceCard(cardMoveData.CardID, cardMoveData.ToCell);
                 FoePlayer.Mana -= CardManager.GetCardFromID(cardMoveData.CardID).ManaCost;
                 GameManager.UpdateMana(FoePlayer);
-                if (cardMoveData.CardID != 46)
+                if (cardMoveData.CardID != 47)
                 {
                     FoeHandSize--;
                     GameManager.UpdateFoeHandSize();

@@ -31,6 +31,11 @@ namespace MeldaVik.UI
             base.OnClose();
         }
 
+        public void OpenWindow()
+        {
+            UIManager.Instance.OpenWindow(this);
+        }
+
         public virtual bool CloseWindow()
         {
             UIManager.Instance.CloseWindow(this);

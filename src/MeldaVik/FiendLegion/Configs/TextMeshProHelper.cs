@@ -3,7 +3,6 @@ using TMPro;
 
 namespace MeldaVik.FiendLegion.Configs
 {
-    // In this namespace because it is the one every caller imports (UIMapSlot and UIHeroSkills do not import MeldaVik.Utility).
     public static class TextMeshProHelper
     {
         // Does what Localize.LocalizeText does, for any text.

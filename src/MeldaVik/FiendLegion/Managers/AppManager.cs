@@ -103,7 +103,7 @@ namespace MeldaVik.FiendLegion.Managers
                 PlayerPrefs.SetString(AUTH_TOKEN, auth.Token);
             }
 
-            if (auth.Code == UserAuthMessage.LOGIN_SUCCESS || _requestPlayerData && auth.Code < 0)
+            if (auth.Code > 0 || _requestPlayerData && auth.Code < 0)
             {
                 _requestPlayerData = false;
                 LoginInfo info = new LoginInfo { UID = auth.Code > 0 ? auth.UID : string.Empty, PlayerID = PlayerManager.MainPlayerEntity.PlayerID };

@@ -64,7 +64,6 @@ namespace MeldaVik.FiendLegion.Session
             return Level.ToString();
         }
 
-        // Steam avatars come from the Steam client, which this host does not have: the image is left blank
         public void SetSteamAvatar(Image image)
         {
             image.sprite = null;

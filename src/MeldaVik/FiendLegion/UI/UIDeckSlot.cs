@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using MeldaVik.FiendLegion.Managers;
 using MeldaVik.FiendLegion.Miscs;
 using TMPro;
@@ -5,8 +6,8 @@ using UnityEngine;
 
 namespace MeldaVik.FiendLegion.UI
 {
-    // A deck in a list: its name and the slots it fills. In the match-setup window a click asks the server
-    // for the player's next deck; UIMultiplayerWindow.OnDeck applies the answer.
+    // A deck in a list: its name and the slots it fills. In the match-setup window a click asks the server to
+    // select the player's next deck (after the last, the first); UIMultiplayerWindow.OnDeck applies the answer.
     public class UIDeckSlot : MonoBehaviour
     {
         public TextMeshProUGUI deckName;
@@ -28,7 +29,9 @@ namespace MeldaVik.FiendLegion.UI
 
         public void SelectNextDeck()
         {
-            NetworkManager.SendNetWorkMessage(new DeckInfo((int)DeckRequestStatusCode.Select, null, _deck.DeckID, _deck.Name), NetworkMessageType.Deck);
+            List<Deck> decks = PlayerManager.MainPlayerEntity.Decks;
+            Deck next = decks[(decks.FindIndex(d => d.DeckID == _deck.DeckID) + 1) % decks.Count];
+            NetworkManager.SendNetWorkMessage(new DeckInfo((int)DeckRequestStatusCode.Select, null, next.DeckID, next.Name), NetworkMessageType.Deck);
         }
     }
 }

@@ -179,10 +179,6 @@ namespace MeldaVik.FiendLegion.UI
         void OnPurchaseReturn(string data)
         {
             PurchaseReturnMessage packMessage = JsonUtility.FromJson<PurchaseReturnMessage>(data);
-            if (packMessage.Code <= 0)
-            {
-                return;
-            }
             PlayerEntity playerEntity = PlayerManager.MainPlayerEntity;
             uint totalCost = 0;
 
