@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using System.Text.RegularExpressions;
 using MeldaVik.FiendLegion.Configs;
 using MeldaVik.FiendLegion.Managers;
@@ -9,6 +10,7 @@ using MeldaVik.FiendLegion.Session;
 using MeldaVik.FiendLegion.Skill;
 using MeldaVik.FiendLegion.Unit;
 using MeldaVik.MessagingSystem;
+using MeldaVik.UI;
 using UnityEngine;
 using Xunit;
 
@@ -26,7 +28,7 @@ namespace MeldaVik.Tests
         private static bool _switched;
 
         // Play, VS. CPU, Quick Match: the map loads and the player's first turn begins.
-        internal static void StartMatch()
+        internal static void StartMatch(System.Action whileLoading = null)
         {
             Game.Start();
             Game.Do("click " + Game.Menu + "/Buttons/Play");
@@ -36,6 +38,7 @@ namespace MeldaVik.Tests
                 Game.Do("click " + Setup + "/Opponent");
             }
             Game.Do("click " + Setup + "/QuickMatch");
+            whileLoading?.Invoke();
             World.Until(() => GameManager.InGame && GameManager.MyTurn, 30, "the match against the CPU");
             World.Step(1.5f);
         }
@@ -129,7 +132,8 @@ namespace MeldaVik.Tests
         {
             Game.Start();
             uint coins = PlayerManager.MainPlayerEntity.Coins;
-            StartMatch();
+            // Another scene asked for while the map loads is refused.
+            StartMatch(() => SceneManager.Instance.LoadScene("Menu_UI", false));
             try
             {
                 // A card from the hand onto a lit cell, confirmed there: its mana is spent and the unit stands there.
@@ -149,6 +153,13 @@ namespace MeldaVik.Tests
                 Assert.Contains(Cpu.CardsInField, u => u is CardUnit);
                 Assert.Equal(Cpu.CardsInHand.Count.ToString(), GameManager.GameUI.sideUI[(int)Cpu.UISide].handSizeValue.text);
                 Assert.Contains("Round 2", Game.Do("show " + Hud + "Time"));
+
+                // A surrender declined is forgotten: a Yes given later elsewhere does not lose the match.
+                Game.Do("click " + Hud + "Surrender");
+                Game.Answer("YesNo/No");
+                MessageManager.AddMessage(new UIButtonClickedMessage(SystemMessage.Accept));
+                World.Step(0.5f);
+                Assert.True(GameManager.InGame);
 
                 Game.Do("click " + Hud + "Surrender");
                 Assert.Equal("Are you sure you want to surrender?", Game.Answer("YesNo/Yes"));
@@ -210,6 +221,36 @@ namespace MeldaVik.Tests
                 Assert.Contains(foe, BoardManager.EnemyCardUnitsKilled);
                 // Its killer's side gains the fallen card's cost as energy.
                 Assert.Equal(foe.Card.ManaCost, Me.heroUnit.energy);
+
+                // Parry answers a blow that does not get through, Durability one over the cap: here each adds a buff.
+                CardUnit guard = Place(68, Cpu);
+                guard.MaxHp = guard.Hp = 10;
+                ChangeAttribute answer = Change(AttrType.Movement, 1, 1);
+                PassiveSkill Passive(string name)
+                {
+                    PassiveSkill skill = ScriptableObject.CreateInstance<PassiveSkill>();
+                    skill.Name = name;
+                    skill.AffectsSelf = true;
+                    skill.Operation = answer;
+                    return skill;
+                }
+                guard.Skills.OnAttacked = Passive("Parry");
+                guard.OnAttacked(mine);
+                World.Step(0.1f);
+                Assert.Empty(guard.buffs);
+                guard.DamageMin = 5;
+                guard.OnAttacked(mine);
+                World.Step(0.1f);
+                Assert.Single(guard.buffs);
+                guard.DamageMin = 1;
+                guard.Skills.OnAttacked = Passive("Durability");
+                guard.OnAttacked(mine);
+                World.Step(0.1f);
+                Assert.Single(guard.buffs);
+                guard.DamageMax = 1;
+                guard.OnAttacked(mine);
+                World.Step(0.1f);
+                Assert.Equal(2, guard.buffs.Count);
             }
             finally
             {
@@ -240,8 +281,12 @@ namespace MeldaVik.Tests
                 ChangeAttribute def = Change(AttrType.Def, 1, 1), atk = Change(AttrType.Atk, 1, 1, Stacks.DifferentUnitsOnly);
                 ChangeAttribute poison = Resources.Load<ChangeAttribute>("Configs/Skills/Operations/Poison");
 
-                // Stacking: each time, once per enforcer, or one buff refreshed.
-                atk.Operate(mine, null, null, target);
+                // Stacking: each time, once per enforcer, or one buff refreshed; a unit off the board is passed over.
+                CardUnit loose = new CardUnit(foe.Card, null) { IsMine = true, playerID = Me.playerID };
+                atk.Operate(mine, null, null, new List<UnitBase> { loose, foe });
+                Assert.Single(foe.buffs);
+                // Without its view, its highlight goes off quietly.
+                loose.HighlightOff();
                 atk.Operate(mine, null, null, target);
                 atk.Operate(BoardManager.BlueTower, null, null, target);
                 def.Operate(mine, null, null, target);
@@ -290,6 +335,27 @@ namespace MeldaVik.Tests
                 Assert.False(foe.IsDead);
                 BoardManager.Instance.OnStartTurn(false);
                 Assert.True(foe.IsDead);
+            }
+            finally
+            {
+                Leave();
+            }
+        }
+
+        [Fact]
+        public void AUnitMasqueradedOnTheFoesTurnKeepsItsDamage()
+        {
+            StartMatch();
+            try
+            {
+                CardUnit mine = Place(68, Me);
+                mine.OnAttacked(mine, 1);
+                Game.Do("click " + Hud + "EndTurn");
+                Assert.False(GameManager.MyTurn);
+                ScriptableObject.CreateInstance<Masquerade>().Operate(null, null, null, new List<UnitBase> { mine });
+                Assert.Equal(2, mine.Hp);
+                Assert.Equal(3, mine.MaxHp);
+                World.Until(() => GameManager.MyTurn, 60, "the CPU's turn to end");
             }
             finally
             {
@@ -374,6 +440,10 @@ namespace MeldaVik.Tests
                 Assert.Null(from.GetOccupyingUnit());
                 Assert.Equal(Me.staminaLimit - 5, Me.MovePoint);
                 Assert.Empty(tower.GetMovableCells(BoardManager.Cells, CellOf(tower), Me.MovePoint));
+
+                // A unit clicked is the chosen one.
+                Game.Do("click \"" + imp.UnitGameObject.name + "\"");
+                Assert.Equal(HighlightType.Chosen, imp.CurHighlightType);
             }
             finally
             {
@@ -446,7 +516,7 @@ namespace MeldaVik.Tests
         }
 
         [Fact]
-        public void TheBotsPathGoesAroundUnitsUnlessDirect()
+        public void TheBotsPathGoesAroundUnitsUnlessDirectAndItsUnitsAttackPastAFallenTarget()
         {
             StartMatch();
             try
@@ -465,6 +535,18 @@ namespace MeldaVik.Tests
                 Assert.All(around.Skip(1).Zip(around), p => Assert.Contains(p.First, p.Second.neighbours));
                 Assert.Equal(new[] { a, tower, b }, bot.GetPathToCell(a, b, true));
                 Assert.Equal(new[] { a, tower }, bot.GetPathToCell(a, tower));
+
+                // A unit whose first target has fallen attacks the next one still standing.
+                CardUnit striker = Place(68, Cpu), fallen = Place(1, Me), standing = Place(1, Me);
+                fallen.OnAttacked(striker, 99);
+                striker.CanAttack = true;
+                BotBase.actionUnits.Clear();
+                BotBase.actionUnits.Add(new BotBase.UnitTargets(striker, new List<UnitBase> { fallen, standing }));
+                MethodInfo attack = typeof(BotBase).GetMethod("AttackEnemies", BindingFlags.NonPublic | BindingFlags.Instance);
+                attack.Invoke(bot, null);
+                attack.Invoke(bot, null);
+                World.Step(1);
+                Assert.True(standing.IsDead);
             }
             finally
             {

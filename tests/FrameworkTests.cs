@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Threading.Tasks;
+using MeldaVik.AssetManagement;
 using MeldaVik.MessagingSystem;
 using MeldaVik.Utility;
 using Xunit;
@@ -70,6 +71,20 @@ namespace MeldaVik.Tests
             Assert.True(quiet.IsDone);
             Assert.False(loop.IsDone);
             loop.Cancel();
+        }
+
+        [Fact]
+        public void QueuedAnimationsWaitOutTheirDelaysTogether()
+        {
+            Game.Start();
+            UnityEngine.GameObject unit = new UnityEngine.GameObject("Animated");
+            UnityEngine.Animator animator = unit.AddComponent<UnityEngine.Animator>();
+            AnimationBase first = new AnimationBase(animator, "SkillPerform", 0.5f), second = new AnimationBase(animator, "FnishSkillPerform", 0.5f);
+            AnimationManager.Instance.AddAnimation(first);
+            AnimationManager.Instance.AddAnimation(second);
+            World.Step(0.6f);
+            UnityEngine.Object.Destroy(unit);
+            Assert.True(first.Delay <= 0 && second.Delay <= 0);
         }
 
         [Fact]

@@ -1,6 +1,9 @@
 using System.Collections.Generic;
 using System.Linq;
+using MeldaVik.AssetManagement;
+using MeldaVik.FiendLegion.Configs;
 using MeldaVik.FiendLegion.Entity;
+using MeldaVik.FiendLegion.Skill;
 using MeldaVik.FiendLegion.Managers;
 using MeldaVik.FiendLegion.Miscs;
 using TMPro;
@@ -145,6 +148,21 @@ namespace MeldaVik.Tests
             OpenHeroWindow();
             try
             {
+                // Without a skill set the hero still shows, with no skill slots.
+                Card archmage = AssetManager.Heroes[101];
+                HeroSkillSet skills = archmage.skillSet;
+                archmage.skillSet = null;
+                try
+                {
+                    Game.Do("click " + H + "Heroes/Archmage");
+                }
+                finally
+                {
+                    archmage.skillSet = skills;
+                }
+                Assert.Equal("1", Game.Text(H + "Attributes/Movement"));
+                Assert.DoesNotContain("SkillSlot", Game.Do("show " + H + "Skills"));
+
                 // The Archmage (not owned) costs 300 shards, more than a new player has (stubs/GameServer/data.json): no hire.
                 Game.Do("click " + H + "Heroes/Archmage");
                 Assert.Equal("Archmage", Game.Text(H + "Hero/Title"));

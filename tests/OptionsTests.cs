@@ -1,3 +1,4 @@
+using MeldaVik.Effects;
 using MeldaVik.FiendLegion.Managers;
 using MeldaVik.FiendLegion.Messages;
 using MeldaVik.FiendLegion.Miscs;
@@ -39,9 +40,11 @@ namespace MeldaVik.Tests
                 Game.Do("click " + O + "Music/Background");
                 Assert.Equal("50%", Game.Text(O + "Music/Value"));
                 Assert.Equal(0.5f, AudioListener.volume);
+                // The sound effects' volume is their own: the music's stays.
                 Game.Do("click " + O + "Sound/Label");
                 Assert.Equal("0%", Game.Text(O + "Sound/Value"));
-                Assert.Equal(0f, AudioListener.volume);
+                Assert.Equal(0f, SoundManager.Volume);
+                Assert.Equal(0.5f, AudioListener.volume);
                 GameObject.Find(O + "Music").GetComponent<Slider>().value = 30;
                 Assert.Equal("30%", Game.Text(O + "Music/Value"));
 
@@ -68,6 +71,7 @@ namespace MeldaVik.Tests
             Assert.Null(GameObject.Find(O));
             Assert.Equal(1920, Screen.width);
             Assert.Equal(1f, AudioListener.volume);
+            Assert.Equal(1f, SoundManager.Volume);
         }
 
         [Fact]

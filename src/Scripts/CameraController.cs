@@ -159,6 +159,11 @@ public class CameraController : MonoBehaviour
         {
             touch0 = Input.GetTouch(0).position;
             touch1 = Input.GetTouch(1).position;
+            if (Input.GetTouch(0).phase == TouchPhase.Began || Input.GetTouch(1).phase == TouchPhase.Began)
+            {
+                prevPos0 = touch0;
+                prevPos1 = touch1;
+            }
             centrePos = new Vector2((touch0.x + touch1.x) / 2, (touch0.y + touch1.y) / 2);
             doubleFinger = true;
         }
@@ -182,10 +187,10 @@ public class CameraController : MonoBehaviour
         else if (cameraTargetPos.x < -GetBorder(borderSide))
             cameraTargetPos.x = -GetBorder(borderSide);
 
-        if (cameraTargetPos.z > GetBorder(borderTop))
-            cameraTargetPos.z = GetBorder(borderTop);
-        if (cameraTargetPos.z < -GetBorder(borderBottom))
-            cameraTargetPos.z = -GetBorder(borderBottom);
+        if (cameraTargetPos.z * cameraFlipMod > GetBorder(borderTop))
+            cameraTargetPos.z = GetBorder(borderTop) * cameraFlipMod;
+        if (cameraTargetPos.z * cameraFlipMod < -GetBorder(borderBottom))
+            cameraTargetPos.z = -GetBorder(borderBottom) * cameraFlipMod;
 
         transform.localPosition = Delta.Transition(transform.localPosition, cameraTargetPos, DELTA_MOD_CAMERA);
 

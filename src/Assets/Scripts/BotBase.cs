@@ -115,7 +115,7 @@ public class BotBase : MonoBehaviour
 
     protected float GetAverageDeckCost()
     {
-        byte totalCost = 0;
+        int totalCost = 0;
         float averageCost = 0f;
 
         foreach (var card in _player.CardsInDeck)
@@ -275,6 +275,7 @@ public class BotBase : MonoBehaviour
             }
 
             Debug.Log("There are no available cells to drop " + cardToDrop.Name + ", aborting...");
+            droppableCards.Clear();
         }
 
         allUnits.AddRange(PlayerManager.Instance.GetOppoPlayerSession().CardsInField);
@@ -380,6 +381,7 @@ public class BotBase : MonoBehaviour
                             target.targets.Remove(unit);
                             if (target.targets.Count == 0)
                                 return;
+                            actionUnits.Insert(0, target);
                             break;
                         }
                     }
@@ -390,7 +392,7 @@ public class BotBase : MonoBehaviour
             }
             else
             {
-                Debug.LogWarning("Attacker is dead... " + target.unit.Name);
+                Debug.LogWarning("Attacker is dead... " + target.unit?.Name);
             }
         }
         else

@@ -53,6 +53,7 @@ public class CallRestService : MonoBehaviour
         if (www.isNetworkError || www.isHttpError)
         {
             Debug.LogWarning(www.error);
+            yield break;
         }
         else
         {

@@ -352,14 +352,14 @@ namespace MeldaVik.FiendLegion.Unit
                 {
                     if (Skills.OnAttacked.Name == "Parry")
                     {
-                        if (damage < DamageMin)
+                        if (finalDamage < DamageMin)
                         {
                             Skills.OnAttacked.Trigger(this, null);
                         }
                     }
                     else if (Skills.OnAttacked.Name == "Durability")
                     {
-                        if (damage > DamageMax)
+                        if ((damage != 0 ? damage : attacker.Atk) > DamageMax)
                         {
                             Skills.OnAttacked.Trigger(this, null);
                         }

@@ -20,6 +20,7 @@ namespace MeldaVik.Core
                 }
                 return _instance;
             }
+            set { _instance = value; }
         }
 
         public static bool IsAlive

@@ -7,6 +7,9 @@ namespace MeldaVik.Effects
     {
         private static AudioSource _source;
 
+        // The sound effects' volume, set in the options; the music follows the listener's.
+        public static float Volume = 1f;
+
         public static void PlaySound(AudioClip clip, float volume)
         {
             if (_source == null)
@@ -15,7 +18,7 @@ namespace MeldaVik.Effects
                 Object.DontDestroyOnLoad(go);
                 _source = go.AddComponent<AudioSource>();
             }
-            _source.PlayOneShot(clip, volume);
+            _source.PlayOneShot(clip, volume * Volume);
         }
     }
 }

@@ -142,7 +142,7 @@ namespace MeldaVik.FiendLegion.Skill
 
         private void PlayFX(UnitBase enforcer, List<Cell> targetCells, List<UnitBase> targets)
         {
-            if (enforcer.IsOnBoard)
+            if (enforcer != null && enforcer.IsOnBoard)
             {
                 if (StartEffect != null)
                 {
@@ -209,7 +209,7 @@ namespace MeldaVik.FiendLegion.Skill
 
         void PlayAni(UnitBase enforcer)
         {
-            if (enforcer.IsOnBoard)
+            if (enforcer != null && enforcer.IsOnBoard)
             {
                 var animator = enforcer.Controller.animator;
 

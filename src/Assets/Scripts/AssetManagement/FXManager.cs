@@ -81,7 +81,7 @@ namespace MeldaVik.AssetManagement
                     instance.MovementInfo = movement;
                 }
 
-                if (parent != null && parent != instance.Instance.transform.parent)
+                if (parent != null && parent.transform != instance.Instance.transform.parent)
                 {
                     if (needAttach)
                     {

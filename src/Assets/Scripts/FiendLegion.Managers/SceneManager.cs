@@ -48,7 +48,7 @@ namespace MeldaVik.FiendLegion.Managers
             get { return (SceneManager)_Instance; }
             set
             {
-                Instance = value;
+                _Instance = value;
             }
         }
 
@@ -73,6 +73,7 @@ namespace MeldaVik.FiendLegion.Managers
             if (!string.IsNullOrEmpty(nextScene))
             {
                 Debug.LogError("Cannot load another scene while there is one loading.");
+                return;
             }
 
             UIManager.Instance.CloseAll();

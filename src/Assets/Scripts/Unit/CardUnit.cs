@@ -176,7 +176,7 @@ namespace MeldaVik.FiendLegion.Unit
                     _atkDisplay.text = Mathf.Abs(Atk).ToString();
                     if (Mathf.Abs(Atk) > Mathf.Abs(BaseAtk))
                         _atkDisplay.color = Color.green;
-                    else if (Atk < BaseAtk)
+                    else if (Mathf.Abs(Atk) < Mathf.Abs(BaseAtk))
                         _atkDisplay.color = Color.red;
                     else
                         _atkDisplay.color = Color.white;
@@ -261,7 +261,7 @@ namespace MeldaVik.FiendLegion.Unit
                 Debug.LogWarning(Name + ".Controller is null");
             }
 
-            if (IsMine && GameManager.CurPlayer.playerID == playerID)
+            if (IsMine && _controller != null && GameManager.CurPlayer.playerID == playerID)
             {
                 _controller.artwork.color = Color.grey;
             }

@@ -47,7 +47,6 @@ namespace MeldaVik.FiendLegion.Controllers
         public override void HighlightOn(HighlightType type)
         {
             BoardManager.Instance.AddToHighlighted(_cardUnit);
-            _cardUnit.CurHighlightType = type;
             switch (type)
             {
                 case HighlightType.Chosen:
@@ -66,6 +65,7 @@ namespace MeldaVik.FiendLegion.Controllers
                     efxOperability.gameObject.SetActive(true);
                     break;
             }
+            _cardUnit.CurHighlightType = type;
 
         }
 

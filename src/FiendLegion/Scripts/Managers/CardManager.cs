@@ -22,7 +22,7 @@ public class CardManager : SingletonComponent<CardManager>
         }
         set
         {
-            Instance = value;
+            _Instance = value;
         }
     }
 

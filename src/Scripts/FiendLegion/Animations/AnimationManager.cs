@@ -34,8 +34,11 @@ namespace MeldaVik.AssetManagement
         {
             if (_aniQueue.Count > 0)
             {
+                foreach (AnimationBase queued in _aniQueue)
+                {
+                    queued.Delay -= Time.deltaTime;
+                }
                 AnimationBase animation = _aniQueue.Dequeue();
-                animation.Delay -= Time.deltaTime;
                 if (animation.Delay > 0)
                 {
                     _aniQueue.Enqueue(animation);

@@ -8,7 +8,7 @@ namespace MeldaVik.FiendLegion.Managers
 		public static DebugManager Instance
 		{
 			get { return _Instance as DebugManager; }
-			set { Instance = value; }
+			set { _Instance = value; }
 		}
 		#endregion
 	}

@@ -11,7 +11,7 @@ using UnityEngine;
 
 namespace MeldaVik.FiendLegion.Managers
 {
-	public class DropManager : Singleton<BoardManager>
+	public class DropManager : Singleton<DropManager>
 	{
 		public enum DropType
 		{

@@ -478,9 +478,9 @@ namespace MeldaVik.FiendLegion.Managers
 			{
 				operation();
 				turnsLeft -= 1;
-
-				_curGameSession.AddTurnOperation(operation, turnsLeft, OperationType.Continuous);
 			}
+
+			_curGameSession.AddTurnOperation(operation, turnsLeft, OperationType.Continuous);
 		}
 
 		public static void UpdateHeroEnergy(PlayerSession player)
@@ -544,6 +544,10 @@ namespace MeldaVik.FiendLegion.Managers
 						MessageManager.AddMessage(new PlayerStatusMessage(MainPlayer.playerID, PlayerStatus.Loss));
 					}
 					return true;
+
+				case SystemMessage.Decline:
+					_surrender = false;
+					break;
 
 				case SystemMessage.Help:
 					GameUI.ToggleHelp();

@@ -33,7 +33,7 @@ namespace MeldaVik.FiendLegion.Skill
         {
             foreach (UnitBase target in targets)
             {
-                if (target.IsDead || !target.IsOnBoard) return;
+                if (target.IsDead || !target.IsOnBoard) continue;
 
                 if (stacks == Stacks.No)
                 {
@@ -70,6 +70,7 @@ namespace MeldaVik.FiendLegion.Skill
                         continue;
                 }
 
+                efxInstance = null;
                 if (effect != null && !Buff.Contains(target, this))
                 {
                     efxInstance = FXManager.Instance.AddEffectToPlay(effect, target.effectsContainer.gameObject, false, null, true);

@@ -23,7 +23,8 @@ namespace MeldaVik.FiendLegion.Skill
             {
                 foreach (var target in targets)
                 {
-                    var curHp = target.MaxHp;
+                    var curHp = target.Hp;
+                    var maxHp = target.MaxHp;
                     var unit = target as CardUnit;
                     var card = unit.Card;
                     unit.Card = fakedCard;
@@ -31,7 +32,7 @@ namespace MeldaVik.FiendLegion.Skill
                     unit.Skills.ClearSkills();
                     unit.Hp = curHp;
                     unit.UpdateHp(fakedCard.Hp);
-                    unit.MaxHp = curHp;
+                    unit.MaxHp = maxHp;
                     unit.DamageMin = 1;
                     unit.DamageMax = 100;
                     unit.DeathEffect = card.DeadEffect;

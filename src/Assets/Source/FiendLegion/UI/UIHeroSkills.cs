@@ -141,9 +141,9 @@ namespace MeldaVik.FiendLegion.UI
             heroLevel.text = level.ToString();
             ////Attributes
             attrHealth.text = hero.Hp.ToString();
-            attrDamage.text = hero.skillSet.skills[currentSkill - 1].skill.damage.ToString();
-            attrRange.text = hero.skillSet.skills[currentSkill - 1].skill.Range.ToString();
-            attrDeadZone.text = hero.skillSet.skills[currentSkill - 1].skill.Deadzone.ToString();
+            attrDamage.text = hero.skillSet?.skills[currentSkill - 1].skill.damage.ToString();
+            attrRange.text = hero.skillSet?.skills[currentSkill - 1].skill.Range.ToString();
+            attrDeadZone.text = hero.skillSet?.skills[currentSkill - 1].skill.Deadzone.ToString();
             attrMovement.text = hero.Move.ToString();
             attrTerritory.text = "2";
 

@@ -106,6 +106,7 @@ namespace MeldaVik.FiendLegion.UI
         public override void CleanUp()
         {
             NetworkManager.RemoveHandler(NetworkMessageType.Match, OnMatchSuccess);
+            MessageManager.RemoveHandler(typeof(ServerDisconnectedMessage), OnServerDisconnected);
         }
 
         public void Cancel()

@@ -9,6 +9,10 @@ namespace MeldaVik.UI
         public TextMeshProUGUI Duration;
         public TextMeshProUGUI Desc;
 
+        public UIUnitPopupSlot()
+        {
+        }
+
         public UIUnitPopupSlot(string label, string duration, string desc, Color colour)
         {
             UpdateSlot(label, duration, desc, colour);

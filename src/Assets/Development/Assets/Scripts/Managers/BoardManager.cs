@@ -231,6 +231,7 @@ namespace MeldaVik.FiendLegion.Managers
 			foreach (Cell cell in cells)
 			{
 				UnitBase occupyingUnit = cell.GetOccupyingUnit();
+				_possibleAtkArea.Add(cell);
 
 				if (unit.SkillDisplay.AffectsEnemies)
 				{
@@ -316,7 +317,7 @@ namespace MeldaVik.FiendLegion.Managers
 				UnitBase occupyingUnit = cell.GetOccupyingUnit();
 				if (occupyingUnit != null)
 				{
-					_highlightedUnits.Remove(unit);
+					_highlightedUnits.Remove(occupyingUnit);
 					occupyingUnit.HighlightOff();
 					if (IsOperable(occupyingUnit))
 						occupyingUnit.HighlightOn(HighlightType.Operatable);

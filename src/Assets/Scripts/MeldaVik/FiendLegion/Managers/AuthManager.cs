@@ -58,7 +58,7 @@ namespace MeldaVik.FiendLegion.Managers
             };
             byte[] postData = Encoding.UTF8.GetBytes(jsonData);
 
-            WWW www = new WWW(targetAuthServerBaseAddress + "/api/Account/Register", postData, postHeader);
+            WWW www = new WWW(targetAuthServerBaseAddress + "api/Account/Register", postData, postHeader);
             AuthManager.Instance.StartCoroutine(WaitForRegisterRequest(www));
         }
 
@@ -73,7 +73,7 @@ namespace MeldaVik.FiendLegion.Managers
             };
             byte[] postData = Encoding.UTF8.GetBytes(jsonData);
 
-            TimeoutWWW www = new TimeoutWWW(targetAuthServerBaseAddress + "/api/Account/LoginUser", postData, postHeader, 30);
+            TimeoutWWW www = new TimeoutWWW(targetAuthServerBaseAddress + "api/Account/LoginUser", postData, postHeader, 30);
             AuthManager.Instance.StartCoroutine(WaitForLoginRequest(www));
         }
 
@@ -93,7 +93,7 @@ namespace MeldaVik.FiendLegion.Managers
             };
 
             byte[] postData = new byte[1] { 0 };
-            TimeoutWWW www = new TimeoutWWW(targetAuthServerBaseAddress + "/api/Account/LoginUserWithToken", postData, postHeader, 30);
+            TimeoutWWW www = new TimeoutWWW(targetAuthServerBaseAddress + "api/Account/LoginUserWithToken", postData, postHeader, 30);
             StartCoroutine(WaitForLoginRequest(www));
         }
 

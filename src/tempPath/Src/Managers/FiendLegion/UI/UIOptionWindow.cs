@@ -3,6 +3,7 @@ using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
 
+using MeldaVik.Effects;
 using MeldaVik.UI;
 
 namespace MeldaVik.FiendLegion.UI
@@ -141,7 +142,7 @@ namespace MeldaVik.FiendLegion.UI
         {
             float volume = optionSound.slider.value / optionSound.slider.maxValue;
 
-            AudioListener.volume = volume;
+            SoundManager.Volume = volume;
             optionSound.value.text = Mathf.Round(volume * 100) + "%";
         }
 
