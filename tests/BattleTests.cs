@@ -234,23 +234,22 @@ namespace MeldaVik.Tests
                     skill.Operation = answer;
                     return skill;
                 }
+                // The guard takes the villager's blow; returns its buffs then.
+                int Struck()
+                {
+                    guard.OnAttacked(mine);
+                    World.Step(0.1f);
+                    return guard.buffs.Count;
+                }
                 guard.Skills.OnAttacked = Passive("Parry");
-                guard.OnAttacked(mine);
-                World.Step(0.1f);
-                Assert.Empty(guard.buffs);
+                Assert.Equal(0, Struck());
                 guard.DamageMin = 5;
-                guard.OnAttacked(mine);
-                World.Step(0.1f);
-                Assert.Single(guard.buffs);
+                Assert.Equal(1, Struck());
                 guard.DamageMin = 1;
                 guard.Skills.OnAttacked = Passive("Durability");
-                guard.OnAttacked(mine);
-                World.Step(0.1f);
-                Assert.Single(guard.buffs);
+                Assert.Equal(1, Struck());
                 guard.DamageMax = 1;
-                guard.OnAttacked(mine);
-                World.Step(0.1f);
-                Assert.Equal(2, guard.buffs.Count);
+                Assert.Equal(2, Struck());
             }
             finally
             {
