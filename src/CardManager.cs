@@ -18,7 +18,7 @@ public class CardManager : SingletonComponent<CardManager>
     {
         get
         {
-            return (CardManager)_Instance;
+            return _Instance;
         }
         set
         {

@@ -29,7 +29,7 @@ namespace MeldaVik.AssetManagement
 
         public static AssetManager Instance
         {
-            get { return _Instance as AssetManager; }
+            get { return _Instance; }
         }
 
         public void Initialize()

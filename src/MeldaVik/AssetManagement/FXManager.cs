@@ -15,7 +15,7 @@ namespace MeldaVik.AssetManagement
 
         public static FXManager Instance
         {
-            get { return (FXManager)_Instance; }
+            get { return _Instance; }
         }
 
         public void CleanUp()

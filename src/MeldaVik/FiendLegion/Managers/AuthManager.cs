@@ -15,7 +15,7 @@ namespace MeldaVik.FiendLegion.Managers
     {
         public static AuthManager Instance
         {
-            get { return ((AuthManager)_Instance); }
+            get { return _Instance; }
         }
 
         private static readonly string devAuthServerBaseAddress = @"https://auth-dev.example/";

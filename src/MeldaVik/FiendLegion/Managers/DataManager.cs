@@ -9,7 +9,7 @@ namespace MeldaVik.FiendLegion.Managers
 		#region Props
 		public static DataManager Instance
 		{
-			get { return _Instance as DataManager; }
+			get { return _Instance; }
 		}
 		#endregion
 		

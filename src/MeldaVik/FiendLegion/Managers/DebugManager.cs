@@ -7,7 +7,7 @@ namespace MeldaVik.FiendLegion.Managers
 		#region Props
 		public static DebugManager Instance
 		{
-			get { return _Instance as DebugManager; }
+			get { return _Instance; }
 			set { _Instance = value; }
 		}
 		#endregion

@@ -32,7 +32,7 @@ namespace MeldaVik.FiendLegion.Managers
         private Timer _reconnectTimer = null;
         private const byte HEARTBEAT_INTERVAL = 7;
         private const byte RECONNECT_INTERVAL = 3;
-        public static NetworkManager Instance { get { return _Instance as NetworkManager; } }
+        public static NetworkManager Instance { get { return _Instance; } }
 
         #region INITIALIZATION
         public void Initialize()

@@ -45,7 +45,7 @@ namespace MeldaVik.FiendLegion.Managers
 
         public static SceneManager Instance
         {
-            get { return (SceneManager)_Instance; }
+            get { return _Instance; }
             set
             {
                 _Instance = value;
