@@ -109,7 +109,7 @@ namespace MeldaVik.FiendLegion.Managers
 
                 NetworkManager.SendNetWorkMessage(new PlayerRegisterInfo(1, result.Uid, result.Alias), NetworkMessageType.PlayerRegister);
                 registerMessage = new UserAuthMessage(
-                    1, 
+                    UserAuthMessage.REGISTER_SUCCESS, 
                     result.Uid, 
                     result.Alias, 
                     result.token_type + " " + result.access_token, 
@@ -139,7 +139,7 @@ namespace MeldaVik.FiendLegion.Managers
                 Debug.Log("User Login Successful");
 
                 MessageManager.AddMessage(new UserAuthMessage(
-                    2, 
+                    UserAuthMessage.LOGIN_SUCCESS, 
                     result.Uid, 
                     result.Alias, 
                     result.token_type + " " + result.access_token, 

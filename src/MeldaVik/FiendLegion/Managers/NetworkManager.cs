@@ -57,7 +57,7 @@ namespace MeldaVik.FiendLegion.Managers
         {
             if(_connected)
             {
-                _socketManager.SendMessage(JsonUtility.ToJson(string.Empty), 0);
+                _socketManager.SendMessage(JsonUtility.ToJson(string.Empty), (int)NetworkMessageType.Heartbeat);
             }
         }
 

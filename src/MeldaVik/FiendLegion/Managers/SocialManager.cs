@@ -88,20 +88,20 @@ namespace MeldaVik.FiendLegion.Managers
                         actualPopup = Instantiate(friendPopup, UIManager.BaseUI.transform).GetComponent<UIFriendPopup>();
                         actualPopup.GetComponent<Canvas>().overrideSorting = true;
                     }
-                    if (serializeData.Code == 3 || serializeData.Code == 4)
+                    if (serializeData.Code == FriendInfo.ALERT_FRIEND_REQUEST || serializeData.Code == FriendInfo.ALERT_FRIEND_MESSAGE)
                     {
                         Notifications++;
                     }
                     actualPopup.Show(serializeData);
                 }
             }
-            else if (serializeData.Code == 11)
+            else if (serializeData.Code == FriendInfo.REQUEST)
             {
-                UIManager.Instance.LoadAndOpenWindow(StaticStrings.UIPrefab + LocalizationManager.SystemLanguage + "/" + StaticStrings.GetFilePath(FilePath.UI_ConfirmPanel), new PopupArgs("A friend request has been sent to " + serializeData.Name + ".", 1));
+                UIManager.Instance.LoadAndOpenWindow(StaticStrings.UIPrefab + LocalizationManager.SystemLanguage + "/" + StaticStrings.GetFilePath(FilePath.UI_ConfirmPanel), new PopupArgs("A friend request has been sent to " + serializeData.Name + ".", PopupArgs.ACCEPT));
             }
             else if (serializeData.Code == -1)
             {
-                UIManager.Instance.LoadAndOpenWindow(StaticStrings.UIPrefab + LocalizationManager.SystemLanguage + "/" + StaticStrings.GetFilePath(FilePath.UI_ConfirmPanel), new PopupArgs("The specified player could not be found.", 1));
+                UIManager.Instance.LoadAndOpenWindow(StaticStrings.UIPrefab + LocalizationManager.SystemLanguage + "/" + StaticStrings.GetFilePath(FilePath.UI_ConfirmPanel), new PopupArgs("The specified player could not be found.", PopupArgs.ACCEPT));
             }
         }
 
