@@ -125,9 +125,7 @@ namespace MeldaVik.AssetManagement
             }
 
             _info.RefCount += 1;
-            T resource = (T)_info.GetAssetObject();
-
-            return resource;
+            return (T)_info.GetAssetObject();
         }
 
         /// <summary>

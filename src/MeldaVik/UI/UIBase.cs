@@ -46,7 +46,6 @@ namespace MeldaVik.UI
             {
                 if(value!= this._state)
                 {
-                    var oldState = this._state;
                     this._state = value;
                 }
             }
