@@ -411,7 +411,7 @@ public class DragDropCard : DragDropItem, IPointerEnterHandler, IPointerExitHand
         if (_arrow == null)
             _arrow = AssetManager.Instance.GetInstance(StaticStrings.UIPrefab + StaticStrings.GetFilePath(FilePath.UI_Arrow));
 
-        Vector3 moved = CameraHelper.GetPointerPositionInWordSpace(Camera.main, "Scene").point;
+        Vector3 moved = CameraHelper.GetPointerPositionInWorldSpace(Camera.main, "Scene").point;
         UIArrow _uiArrow = _arrow.GetComponent<UIArrow>();
         _uiArrow.SetPosition(origin, moved);
     }

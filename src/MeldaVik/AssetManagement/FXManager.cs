@@ -11,7 +11,7 @@ namespace MeldaVik.AssetManagement
     {
         private static Dictionary<string, List<EffectInstance>> _fxPool = new Dictionary<string, List<EffectInstance>>();
         private static Queue<EffectInstance> _fxQueue = new Queue<EffectInstance>();
-        private static Queue<EffectInstance> _noneQueuedFx = new Queue<EffectInstance>();
+        private static Queue<EffectInstance> _nonQueuedFx = new Queue<EffectInstance>();
 
         public static FXManager Instance
         {
@@ -29,7 +29,7 @@ namespace MeldaVik.AssetManagement
             }
 
             _fxPool.Clear();
-            _noneQueuedFx.Clear();
+            _nonQueuedFx.Clear();
             _fxQueue.Clear();
         }
 
@@ -103,7 +103,7 @@ namespace MeldaVik.AssetManagement
                 }
                 else
                 {
-                    _noneQueuedFx.Enqueue(instance);
+                    _nonQueuedFx.Enqueue(instance);
                 }
 
                 return instance;
@@ -114,7 +114,7 @@ namespace MeldaVik.AssetManagement
 
         public void CancelFx(Transform parent)
         {
-            foreach(EffectInstance instance in _noneQueuedFx)
+            foreach(EffectInstance instance in _nonQueuedFx)
             {
                 if (instance.Instance.transform.parent == parent)
                 {
@@ -155,16 +155,16 @@ namespace MeldaVik.AssetManagement
             }
             else
             {
-                if(_noneQueuedFx.Count > 0)
+                if(_nonQueuedFx.Count > 0)
                 {
-                    for(int i = 0; i < _noneQueuedFx.Count; i++)
+                    for(int i = 0; i < _nonQueuedFx.Count; i++)
                     {
-                        EffectInstance instance = _noneQueuedFx.Dequeue();
+                        EffectInstance instance = _nonQueuedFx.Dequeue();
 
                         if (instance.State == FXState.Ready)
                         {
                             instance.Play();
-                            _noneQueuedFx.Enqueue(instance);
+                            _nonQueuedFx.Enqueue(instance);
                         }
                         else if (instance.State == FXState.Finished)
                         {
@@ -172,7 +172,7 @@ namespace MeldaVik.AssetManagement
                         }
                         else if (instance.State == FXState.Playing)
                         {
-                            _noneQueuedFx.Enqueue(instance);
+                            _nonQueuedFx.Enqueue(instance);
                         }
                     }
                 }

@@ -31,9 +31,9 @@ namespace MeldaVik.Utility
 
         public static Vector3 ScreenToWorld(Camera uiCamera, Camera targetCamera, Vector3 position, float depth)
         {
-            Vector3 v3 = uiCamera.WorldToScreenPoint(position);
-            v3.z = depth;
-            return targetCamera.ScreenToWorldPoint(v3);
+            Vector3 screenPoint = uiCamera.WorldToScreenPoint(position);
+            screenPoint.z = depth;
+            return targetCamera.ScreenToWorldPoint(screenPoint);
         }
 
         /// <summary>
@@ -66,7 +66,7 @@ namespace MeldaVik.Utility
             return corners;
         }
 
-        public static RaycastHit GetPointerPositionInWordSpace(this Camera camera, string layer)
+        public static RaycastHit GetPointerPositionInWorldSpace(this Camera camera, string layer)
         {
             int layerMask = LayerMask.GetMask(layer);
             Ray ray = camera.ScreenPointToRay(Input.mousePosition);
