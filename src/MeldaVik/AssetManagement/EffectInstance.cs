@@ -109,10 +109,10 @@ namespace MeldaVik.AssetManagement
             }
         }
 
-        public void AlignToCamera(Transform t)
+        public void AlignToCamera(Transform cameraTransform)
         {
             Vector3 eulerAngles = Instance.transform.localEulerAngles;
-            eulerAngles.y = t.localEulerAngles.y;
+            eulerAngles.y = cameraTransform.localEulerAngles.y;
 
             Instance.transform.localEulerAngles = eulerAngles;
         }

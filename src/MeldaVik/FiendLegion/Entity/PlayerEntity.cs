@@ -85,16 +85,16 @@ namespace MeldaVik.FiendLegion.Entity
             Heroes.Clear();
             if(data.Heroes != null)
             {
-                foreach(HeroData hd in data.Heroes)
+                foreach(HeroData heroData in data.Heroes)
                 {
-                    HeroEntity he = new HeroEntity(PlayerManager.GetHeroConfigFromID(hd.HeroID), hd.Skill, hd.Skin, hd.XP);
-                    if(!Heroes.ContainsKey(hd.HeroID))
+                    HeroEntity hero = new HeroEntity(PlayerManager.GetHeroConfigFromID(heroData.HeroID), heroData.Skill, heroData.Skin, heroData.XP);
+                    if(!Heroes.ContainsKey(heroData.HeroID))
                     {
-                        Heroes.Add(hd.HeroID, he);
+                        Heroes.Add(heroData.HeroID, hero);
                     }
                     else
                     {
-                        Debug.LogWarning("The player has multiple instances of hero " + he.Config.Name + " (ID: " + hd.HeroID + ")");
+                        Debug.LogWarning("The player has multiple instances of hero " + hero.Config.Name + " (ID: " + heroData.HeroID + ")");
                     }
                 }
             }
@@ -108,10 +108,10 @@ namespace MeldaVik.FiendLegion.Entity
 
         public void AddHero(Configs.Card config)
         {
-            HeroEntity he = new HeroEntity(PlayerManager.GetHeroConfigFromID(config.cardID), 1, 0, 0u);
+            HeroEntity hero = new HeroEntity(PlayerManager.GetHeroConfigFromID(config.cardID), 1, 0, 0u);
             if(!Heroes.ContainsKey(config.cardID))
             {
-                Heroes.Add(config.cardID, he);
+                Heroes.Add(config.cardID, hero);
             }
         }
 

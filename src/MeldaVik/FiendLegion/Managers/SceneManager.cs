@@ -65,9 +65,9 @@ namespace MeldaVik.FiendLegion.Managers
         {
             if(needLoadingWindow)
             {
-                Level nextScene = loadingWindow.GetComponent<UILoadScreen>().Setup(name, timeOut);
+                Level nextLevel = loadingWindow.GetComponent<UILoadScreen>().Setup(name, timeOut);
 
-                GameManager.currentMap = nextScene;
+                GameManager.currentMap = nextLevel;
             }
 
             if (!string.IsNullOrEmpty(nextScene))
