@@ -47,7 +47,7 @@ public class CallRestService : MonoBehaviour
     }
     IEnumerator GetUnityWebRequest()
     {
-        UnityWebRequest www = (UnityWebRequest.Get("http://cards-api.example/api/GetCardData"));
+        UnityWebRequest www = UnityWebRequest.Get("http://cards-api.example/api/GetCardData");
         yield return  www.SendWebRequest();
         Debug.Log("YIELD IS DUN");
         if (www.isNetworkError || www.isHttpError)

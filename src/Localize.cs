@@ -19,8 +19,8 @@ public class Localize : MonoBehaviour
    }
    public void LocalizeText(string text)
    {
-      LanguageText lt = LocalizationManager.GetLocalization(text, LocalizationManager.Language.ToString());
-      tmp.font = AssetManager.Fonts[lt.Language].font;
-      tmp.text = lt.Text;
+      LanguageText localized = LocalizationManager.GetLocalization(text, LocalizationManager.Language.ToString());
+      tmp.font = AssetManager.Fonts[localized.Language].font;
+      tmp.text = localized.Text;
    }
 }
