@@ -52,7 +52,7 @@ namespace MeldaVik.AssetManagement
 
         public static AnimationManager Instance
         {
-            get { return _Instance as AnimationManager; }
+            get { return _Instance; }
         }
 	}
 }

@@ -100,7 +100,7 @@ namespace MeldaVik.UI
                     bool shouldContinue = false;
                     foreach (Buff b in buffCounted)
                     {
-                        if (((ScriptableObject)b.attribute).name == ((ScriptableObject)buffs[i].attribute).name
+                        if (b.attribute.name == buffs[i].attribute.name
                         && b.duration == buffs[i].duration)
                         {
                             doubleCounter++;

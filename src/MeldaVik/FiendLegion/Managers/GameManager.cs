@@ -51,7 +51,7 @@ namespace MeldaVik.FiendLegion.Managers
 
 		public static bool InGame;
 
-		public static GameManager Instance => (_Instance as GameManager);
+		public static GameManager Instance => _Instance;
 
 		public static GameState CurState
 		{
@@ -161,8 +161,8 @@ namespace MeldaVik.FiendLegion.Managers
 			{
 				foreach (PlayerSession playerSession in _curGameSession.Players)
 				{
-					GameUI.sideUI[(int)playerSession.UISide].deckSizeInfinity.SetActive(false);
-					GameUI.sideUI[(int)playerSession.UISide].deckSizeValue.gameObject.SetActive(true);
+					GameUI.sideUI[playerSession.UISide].deckSizeInfinity.SetActive(false);
+					GameUI.sideUI[playerSession.UISide].deckSizeValue.gameObject.SetActive(true);
 				}
 			}
 		}
@@ -225,8 +225,8 @@ namespace MeldaVik.FiendLegion.Managers
 			_curGameSession.UpdateTime();
 
 			GameUI.UpdateTurn(false);
-			GameUI.sideUI[(int)MainPlayer.UISide].activeTurnCover.enabled = true;
-			GameUI.sideUI[(int)OpponentPlayer.UISide].activeTurnCover.enabled = false;
+			GameUI.sideUI[MainPlayer.UISide].activeTurnCover.enabled = true;
+			GameUI.sideUI[OpponentPlayer.UISide].activeTurnCover.enabled = false;
 
 			GameUI.shufflePopup.Message = string.Format(GameUI.shufflePopupText, _curGameSession.ShuffleCost);
 
@@ -238,8 +238,8 @@ namespace MeldaVik.FiendLegion.Managers
 			_curGameSession.UpdateTime();
 
 			GameUI.UpdateTurn(true);
-			GameUI.sideUI[(int)MainPlayer.UISide].activeTurnCover.enabled = false;
-			GameUI.sideUI[(int)OpponentPlayer.UISide].activeTurnCover.enabled = true;
+			GameUI.sideUI[MainPlayer.UISide].activeTurnCover.enabled = false;
+			GameUI.sideUI[OpponentPlayer.UISide].activeTurnCover.enabled = true;
 
 			GameUI.shufflePopup.Message = string.Format(GameUI.shufflePopupText, _curGameSession.ShuffleCost);
 		}
@@ -331,9 +331,9 @@ namespace MeldaVik.FiendLegion.Managers
 				amount += UIManager.Colourize(" (+" + manaGenBoost + ")", Color.green);
 			}
 
-			GameUI.sideUI[(int)player.UISide].manaPopup.Message = "Current " + UIManager.Colourize("Mana", "81C8FF") + ": " + player.Mana;
-			GameUI.sideUI[(int)player.UISide].manaPopup.Message += "\nNext Turn: " + UIManager.Colourize(amount, hexColor);
-			GameUI.sideUI[(int)player.UISide].manaPopup.Message += "\nRound " + (GameSession.Round + 2) + ": " + UIManager.Colourize("+" + player.ManaRegenRate[Mathf.Min(player.ManaIndex + 2, player.ManaRegenRate.Count - 1)], colorPos);
+			GameUI.sideUI[player.UISide].manaPopup.Message = "Current " + UIManager.Colourize("Mana", "81C8FF") + ": " + player.Mana;
+			GameUI.sideUI[player.UISide].manaPopup.Message += "\nNext Turn: " + UIManager.Colourize(amount, hexColor);
+			GameUI.sideUI[player.UISide].manaPopup.Message += "\nRound " + (GameSession.Round + 2) + ": " + UIManager.Colourize("+" + player.ManaRegenRate[Mathf.Min(player.ManaIndex + 2, player.ManaRegenRate.Count - 1)], colorPos);
 		}
 
 		public static void SetMana(PlayerSession player, int value)
@@ -364,22 +364,22 @@ namespace MeldaVik.FiendLegion.Managers
 
 			for (int i = curMana - 1; i >= Mathf.Max(curMana - cost, 0); i--)
 			{
-				GameUI.sideUI[(int)MainPlayer.UISide].manaBarIcons[i].enabled = false;
-				GameUI.sideUI[(int)MainPlayer.UISide].manaBarIcons[i].transform.GetChild(0).gameObject.SetActive(true);
+				GameUI.sideUI[MainPlayer.UISide].manaBarIcons[i].enabled = false;
+				GameUI.sideUI[MainPlayer.UISide].manaBarIcons[i].transform.GetChild(0).gameObject.SetActive(true);
 			}
 
-			GameUI.sideUI[(int)MainPlayer.UISide].efxNoMana.gameObject.SetActive(cost > curMana);
+			GameUI.sideUI[MainPlayer.UISide].efxNoMana.gameObject.SetActive(cost > curMana);
 		}
 
 		public static void HideManaCost()
 		{
 			for (int i = 0; i < MainPlayer.Mana; i++)
 			{
-				GameUI.sideUI[(int)MainPlayer.UISide].manaBarIcons[i].enabled = true;
-				GameUI.sideUI[(int)MainPlayer.UISide].manaBarIcons[i].transform.GetChild(0).gameObject.SetActive(false);
+				GameUI.sideUI[MainPlayer.UISide].manaBarIcons[i].enabled = true;
+				GameUI.sideUI[MainPlayer.UISide].manaBarIcons[i].transform.GetChild(0).gameObject.SetActive(false);
 			}
 
-			GameUI.sideUI[(int)MainPlayer.UISide].efxNoMana.gameObject.SetActive(false);
+			GameUI.sideUI[MainPlayer.UISide].efxNoMana.gameObject.SetActive(false);
 		}
 
 		public static void SiphonMana(byte duration)
@@ -451,14 +451,14 @@ namespace MeldaVik.FiendLegion.Managers
 
 		public static void UpdateDeckSize(PlayerSession player)
 		{
-			GameUI.sideUI[(int)player.UISide].deckSizeValue.text = player.CardsInDeck.Count.ToString();
+			GameUI.sideUI[player.UISide].deckSizeValue.text = player.CardsInDeck.Count.ToString();
 		}
 
 		public static void UpdateTowerHp(byte side, int curHp, int maxHp)
 		{
-			GameUI.sideUI[(int)side].lifeValue.text = string.Format("{0} / {1}", curHp, maxHp);
+			GameUI.sideUI[side].lifeValue.text = string.Format("{0} / {1}", curHp, maxHp);
 
-			Image barImage = GameUI.sideUI[(int)side].lifeBar;
+			Image barImage = GameUI.sideUI[side].lifeBar;
 
 			barImage.gameObject.Tween(
 				"LifeBar " + side,
@@ -485,7 +485,7 @@ namespace MeldaVik.FiendLegion.Managers
 
 		public static void UpdateHeroEnergy(PlayerSession player)
 		{
-			Image barImage = GameUI.sideUI[(int)player.UISide].energyBar;
+			Image barImage = GameUI.sideUI[player.UISide].energyBar;
 
 			if (barImage == null)
 				return;
@@ -503,7 +503,7 @@ namespace MeldaVik.FiendLegion.Managers
 				(t) =>
 				{
 					bool full = (player.heroUnit.energy == player.heroUnit.Card.energyLimit);
-					GameUI.sideUI[(int)player.UISide].efxEnergyLimit.SetActive(full);
+					GameUI.sideUI[player.UISide].efxEnergyLimit.SetActive(full);
 				});
 		}
 

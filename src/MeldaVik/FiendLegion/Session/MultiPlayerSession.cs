@@ -51,7 +51,7 @@ namespace MeldaVik.FiendLegion.Session
             {
                 EndTurn(this.MainPlayer);
             }
-            GameManager.GameUI.sideUI[(int)this.FoePlayer.UISide].heroPowerButton.GetComponent<UI.UIButton>().Message = SystemMessage.None;
+            GameManager.GameUI.sideUI[this.FoePlayer.UISide].heroPowerButton.GetComponent<UI.UIButton>().Message = SystemMessage.None;
         }
 
         protected override bool OnUIButtonClicked(MessagingSystem.Message msg)

@@ -90,7 +90,7 @@ namespace MeldaVik.FiendLegion.UI
                     {
                         foreach (ParticleSystem fx in LevelUpFx.GetComponentsInChildren<ParticleSystem>())
                         {
-                            fx.Emit((int)fx.emission.GetBurst(0).maxCount);
+                            fx.Emit(fx.emission.GetBurst(0).maxCount);
                         }
                     }
 
@@ -102,7 +102,7 @@ namespace MeldaVik.FiendLegion.UI
                     {
                         foreach (ParticleSystem fx in efxLevelUpEXPBar.GetComponentsInChildren<ParticleSystem>())
                         {
-                            fx.Emit((int)fx.emission.GetBurst(0).maxCount);
+                            fx.Emit(fx.emission.GetBurst(0).maxCount);
                         }
                     }
                 }
@@ -110,7 +110,7 @@ namespace MeldaVik.FiendLegion.UI
 
             int relativeExp = config.GetRelativeExp(playerExpTemp);
             int maxExpReq = config.GetExpReq(levelTemp);
-            XpBarImage.fillAmount = (float)relativeExp / (float)maxExpReq;
+            XpBarImage.fillAmount = (float)relativeExp / maxExpReq;
             txtEXP.text = string.Format("{0} / {1}", relativeExp, maxExpReq);
         }
 
