@@ -47,7 +47,7 @@ namespace MeldaVik.FiendLegion.Managers
 
 		public static string Round = string.Empty;
 
-		public static GameObject mouseClickID;
+		public static GameObject mouseClickObject;
 
 		public static bool InGame;
 
@@ -63,7 +63,7 @@ namespace MeldaVik.FiendLegion.Managers
 
 		public static bool MyTurn => (CurPlayer == MainPlayer);
 
-		public static bool PressedEmpty => (!GameUI.GetMouseOverUI() && (mouseClickID == null || mouseClickID.name == EMPTY_PLANE_NAME));
+		public static bool PressedEmpty => (!GameUI.GetMouseOverUI() && (mouseClickObject == null || mouseClickObject.name == EMPTY_PLANE_NAME));
 
 		public void Initialize()
 		{
@@ -181,12 +181,12 @@ namespace MeldaVik.FiendLegion.Managers
 
 			if (Input.GetMouseButtonDown(0))
 			{
-				GetMouseClickID();
+				GetMouseClickObject();
 				firstPressEmpty = PressedEmpty;
 			}
 			else if (Input.GetMouseButtonUp(0))
 			{
-				GetMouseClickID();
+				GetMouseClickObject();
 
 				if (PressedEmpty && firstPressEmpty)
 				{
@@ -203,21 +203,21 @@ namespace MeldaVik.FiendLegion.Managers
 			}
 		}
 
-		public static GameObject GetMouseClickID()
+		public static GameObject GetMouseClickObject()
 		{
 			RaycastHit hit;
 			Ray ray = Camera.main.ScreenPointToRay(Input.mousePosition);
 
 			if (Physics.Raycast(ray, out hit, 100))
 			{
-				mouseClickID = hit.transform.gameObject;
+				mouseClickObject = hit.transform.gameObject;
 			}
 			else
 			{
-				mouseClickID = null;
+				mouseClickObject = null;
 			}
 
-			return mouseClickID;
+			return mouseClickObject;
 		}
 
 		public static void ShowEndTurnImage()
@@ -275,9 +275,9 @@ namespace MeldaVik.FiendLegion.Managers
 			{
 				GameUI.timeWarning.gameObject.SetActive(true);
 				GameUI.timeWarning.transform.localScale = new Vector3(
-					WARNING_TIME_LEFT * (Screen.width / (float)Screen.height),
-					WARNING_TIME_LEFT,
-					WARNING_TIME_LEFT
+					WARNING_SCALE * (Screen.width / (float)Screen.height),
+					WARNING_SCALE,
+					WARNING_SCALE
 				);
 			}
 			else
@@ -566,8 +566,7 @@ namespace MeldaVik.FiendLegion.Managers
 					ShowManaCost(mana.ManaCost);
 
 					BoardManager.Instance.ShowPlaceArea(mana);
-					var prefabInstance = new CardUnit(mana, null);
-					DragDropCard.CurDragCard = prefabInstance;
+					DragDropCard.CurDragCard = new CardUnit(mana, null);
 					ChangeState(GameState.PlaceCard);
 					return true;
 			}
@@ -583,11 +582,11 @@ namespace MeldaVik.FiendLegion.Managers
 				{
 					if (!player.heroUnit.IsDead)
 					{
-						FXManager.Instance.AddEffectToPlay(MeldaVik.FiendLegion.Unit.TowerUnit.TowerConfig.PreDeathEffect, player.heroUnit.UnitGameObject);
+						FXManager.Instance.AddEffectToPlay(TowerUnit.TowerConfig.PreDeathEffect, player.heroUnit.UnitGameObject);
 
 						TimeManager.Instance.RegisterTimer(TowerUnit.TowerConfig.PreDeathEffect.Duration, () =>
 						{
-							FXManager.Instance.AddEffectToPlay(MeldaVik.FiendLegion.Unit.TowerUnit.TowerConfig.DeathEffect, player.heroUnit.UnitGameObject);
+							FXManager.Instance.AddEffectToPlay(TowerUnit.TowerConfig.DeathEffect, player.heroUnit.UnitGameObject);
 							player.heroUnit.UnitGameObject.SetActive(false);
 						});
 					}
