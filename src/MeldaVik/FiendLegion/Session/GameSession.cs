@@ -81,12 +81,12 @@ namespace MeldaVik.FiendLegion.Session
          turn = 0;
          Round = 0;
 
-         foreach (PlayerSession play in Players)
+         foreach (PlayerSession player in Players)
          {
-            play.MovePoint = StartMovePoint;
-            play.staminaLimit = StartMovePoint;
-            play.ManaRegenRate = new List<byte>(ManaRegenRate);
-            play.ManaRegenRate.Add(play.ManaRegenRate[play.ManaRegenRate.Count - 1]);
+            player.MovePoint = StartMovePoint;
+            player.staminaLimit = StartMovePoint;
+            player.ManaRegenRate = new List<byte>(ManaRegenRate);
+            player.ManaRegenRate.Add(player.ManaRegenRate[player.ManaRegenRate.Count - 1]);
          }
 
          AddHandlers();

@@ -118,8 +118,8 @@ namespace MeldaVik.FiendLegion.Session
             else
             {
                 UnitBase unit = BoardManager.cellMap[cardMoveData.FromCell].GetOccupyingUnit();
-                int newCell = BoardManager.MoveCard(cardMoveData.FromCell, cardMoveData.ToCell);
-                MoveUnit(unit, newCell, FoePlayer);
+                int moveCount = BoardManager.MoveCard(cardMoveData.FromCell, cardMoveData.ToCell);
+                MoveUnit(unit, moveCount, FoePlayer);
                 BoardManager.Instance.HideAllArea();
                 BoardManager.Instance.HideCurrent();
             }
@@ -132,18 +132,18 @@ namespace MeldaVik.FiendLegion.Session
 
         private void OnHeroPower(string data)
         {
-            HeroPowerReturnData HeroPowerRetData = JsonUtility.FromJson<HeroPowerReturnData>(data);
-            if(HeroPowerRetData.PlayerID == MainPlayer.playerID)
+            HeroPowerReturnData heroPowerData = JsonUtility.FromJson<HeroPowerReturnData>(data);
+            if(heroPowerData.PlayerID == MainPlayer.playerID)
             {
-                MainPlayer.heroUnit.ActivatePower(HeroPowerRetData.CellID);
+                MainPlayer.heroUnit.ActivatePower(heroPowerData.CellID);
             }
-            else if(HeroPowerRetData.PlayerID == FoePlayer.playerID)
+            else if(heroPowerData.PlayerID == FoePlayer.playerID)
             {
-                FoePlayer.heroUnit.ActivatePower(HeroPowerRetData.CellID);
+                FoePlayer.heroUnit.ActivatePower(heroPowerData.CellID);
             }
             else
             {
-                Debug.LogError("Could not find a player with ID " + HeroPowerRetData.PlayerID + " (Main.ID = " + MainPlayer.playerID + ", Foe.ID = " + FoePlayer.playerID + ")");
+                Debug.LogError("Could not find a player with ID " + heroPowerData.PlayerID + " (Main.ID = " + MainPlayer.playerID + ", Foe.ID = " + FoePlayer.playerID + ")");
             }
         }
 

@@ -101,9 +101,9 @@ namespace MeldaVik.FiendLegion.Session
             PlaceCardMessage message = msg as PlaceCardMessage;
             Card card = message.Card.Card;
 
-            int uuid = CardManager.Instance.SummonCard(message.Card, message.TargetCell);
+            int cellIndex = CardManager.Instance.SummonCard(message.Card, message.TargetCell);
 
-            if (uuid != -1)
+            if (cellIndex != -1)
             {
                 GameManager.HideManaCost();
                 GameManager.ChangeMana(MainPlayer, -card.ManaCost);
