@@ -145,7 +145,7 @@ public class DragDropCard : DragDropItem, IPointerEnterHandler, IPointerExitHand
 
         if (_card != null)
         {
-            int keyCode = 49;
+            int keyCode = (int)KeyCode.Alpha1;
             keyCode += CardInHandIndex;
 
             if (Input.GetKeyDown((KeyCode)keyCode))
@@ -411,17 +411,17 @@ public class DragDropCard : DragDropItem, IPointerEnterHandler, IPointerExitHand
         if (_arrow == null)
             _arrow = AssetManager.Instance.GetInstance(StaticStrings.UIPrefab + StaticStrings.GetFilePath(FilePath.UI_Arrow));
 
-        Vector3 moved = CameraHelper.GetPointerPositionInWordSpace(Camera.main, "Scene").point;
-        UIArrow _uiArrow = _arrow.GetComponent<UIArrow>();
-        _uiArrow.SetPosition(origin, moved);
+        Vector3 moved = CameraHelper.GetPointerPositionInWorldSpace(Camera.main, "Scene").point;
+        UIArrow uiArrow = _arrow.GetComponent<UIArrow>();
+        uiArrow.SetPosition(origin, moved);
     }
 
     public static void HideDrawArrow()
     {
         if (_arrow != null)
         {
-            UIArrow _uiArrow = _arrow.GetComponent<UIArrow>();
-            _uiArrow.Hide();
+            UIArrow uiArrow = _arrow.GetComponent<UIArrow>();
+            uiArrow.Hide();
         }
     }
     

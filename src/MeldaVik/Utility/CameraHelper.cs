@@ -66,7 +66,7 @@ namespace MeldaVik.Utility
             return corners;
         }
 
-        public static RaycastHit GetPointerPositionInWordSpace(this Camera camera, string layer)
+        public static RaycastHit GetPointerPositionInWorldSpace(this Camera camera, string layer)
         {
             int layerMask = LayerMask.GetMask(layer);
             Ray ray = camera.ScreenPointToRay(Input.mousePosition);

@@ -77,7 +77,7 @@ namespace MeldaVik.FiendLegion.Controllers
 		{
 			if (dragged)
 			{
-				RaycastHit pointerData = CameraHelper.GetPointerPositionInWordSpace(Camera.main, "Scene");
+				RaycastHit pointerData = CameraHelper.GetPointerPositionInWorldSpace(Camera.main, "Scene");
 
 				Vector3 mouseWorldPosition = pointerData.point;
 				DeltaHandler.SetTargetPos(new Vector3(mouseWorldPosition.x, transform.position.y, mouseWorldPosition.z));

@@ -406,8 +406,8 @@ namespace MeldaVik.FiendLegion.Managers
 				MineCardUnitsKilled.Add(cardUnit);
 				if (GameManager.MainPlayer.CardsInField.Count == 0 && GameManager.MainPlayer.CardsInHand.Count == 0)
 				{
-					PlayerStatusMessage player = new PlayerStatusMessage(GameManager.MainPlayer.playerID, PlayerStatus.Loss);
-					MessageManager.AddMessage(player);
+					PlayerStatusMessage lossMessage = new PlayerStatusMessage(GameManager.MainPlayer.playerID, PlayerStatus.Loss);
+					MessageManager.AddMessage(lossMessage);
 				}
 			}
 			else
