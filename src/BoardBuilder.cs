@@ -20,26 +20,26 @@ public class BoardBuilder : MonoBehaviour
         board = new GameObject("Board");
         GameObjectHelper.SetLayer(board, "Scene");
         sbyte side = -1; // -1 left, 1 right
-        int rowCount = 0;
-        byte actual_i = 0;
+        int rowIndent = 0;
+        byte cellIndex = 0;
         for (byte i = 0; i < boardSize.y; i++)
         {
             if (i % 2 == 0)
             {
-                rowCount = 1;
+                rowIndent = 1;
             }
-            else { rowCount = 0; }
-            for (byte j = 0; j < boardSize.x - rowCount; j++)
+            else { rowIndent = 0; }
+            for (byte j = 0; j < boardSize.x - rowIndent; j++)
             {
                 GameObject newTile = Instantiate(tilePrefab, board.transform);
-                newTile.name = "cell_" + actual_i.ToString("D2");
+                newTile.name = "cell_" + cellIndex.ToString("D2");
                 Cell cell = newTile.GetComponent<Cell>();
                 cell.SetOwner(TileType.Neutral);
-                cell.Index = actual_i++;
+                cell.Index = cellIndex++;
                 cell.X = j;
                 cell.Y = i;
                 Vector3 pos = new Vector3(side * ((boardSize.x - 1) / 2) * BoardConfig.ColOffSet, 0, -boardSize.y / 2 * BoardConfig.RowOffSet + BoardConfig.RowOffSet / 2);
-                pos.x += j * BoardConfig.ColOffSet + rowCount * (BoardConfig.ColOffSet / 2);
+                pos.x += j * BoardConfig.ColOffSet + rowIndent * (BoardConfig.ColOffSet / 2);
                 pos.z += i * BoardConfig.RowOffSet;
                 newTile.transform.position = pos;
                 Cells.Add(cell);

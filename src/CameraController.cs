@@ -175,8 +175,7 @@ public class CameraController : MonoBehaviour
             float change = prevTouchDist - touchDist;
             ZoomTargetPos -= 0.02f * change;
             //Recalc camera pos based on new zoom level.
-            Vector3 size = transform.localPosition;
-            cameraTargetPos = size;
+            cameraTargetPos = transform.localPosition;
         }
 
         prevPos0 = touch0;

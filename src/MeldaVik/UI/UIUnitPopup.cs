@@ -52,9 +52,9 @@ namespace MeldaVik.UI
                 }
             }
 
-            int d = wtsp.x > Screen.width / 2 ? -1 : 1;
+            int direction = wtsp.x > Screen.width / 2 ? -1 : 1;
             float offset = (wtsp.y - POS_WTSP_Y_MAX) / (POS_WTSP_Y_MIN - POS_WTSP_Y_MAX);
-            transform.localPosition = (origPos + new Vector3((0.8f + (panel.rect.width - 8) / 100) * d, -yOffset * offset, 0));
+            transform.localPosition = (origPos + new Vector3((0.8f + (panel.rect.width - 8) / 100) * direction, -yOffset * offset, 0));
         }
 
         public void HidePopup()
@@ -90,7 +90,7 @@ namespace MeldaVik.UI
             if (numberOfBuffs > 0)
             {
                 int index, offset;
-                string cTitle, cDescription, cDuration, c;
+                string cTitle, cDescription, cDuration, sign;
                 List<Buff> buffCounted = new List<Buff>();
                 Color cColour = Color.white;
                 ChangeAttribute attr;
@@ -145,22 +145,22 @@ namespace MeldaVik.UI
                         cColour = Color.yellow;
                     }
 
-                    c = string.Empty;
+                    sign = string.Empty;
                     offset = 0;
                     if (attr.Offset != 0)
                     {
                         offset = attr.Offset * count;
                         if (attr.Offset > 0)
                         {
-                            c = "+";
+                            sign = "+";
                         }
                     }
                     else if (attr.Ratio != 1)
                     {
                         offset = (int)Mathf.Pow(attr.Ratio, count);
-                        c = "x";
+                        sign = "x";
                     }
-                    cDescription = string.Format(attr.description, c, offset);
+                    cDescription = string.Format(attr.description, sign, offset);
 
                     if (attr.DescriptionOverride.Length > 0)
                     {
