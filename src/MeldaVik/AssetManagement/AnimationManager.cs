@@ -16,9 +16,9 @@ namespace MeldaVik.AssetManagement
         {
             if (ignoreIfExisting)
             {
-                foreach (AnimationBase queue in _aniQueue)
+                foreach (AnimationBase queued in _aniQueue)
                 {
-                    if (queue._aniName == animation._aniName)
+                    if (queued._aniName == animation._aniName)
                     {
                         return;
                     }

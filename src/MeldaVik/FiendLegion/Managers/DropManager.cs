@@ -19,6 +19,6 @@ namespace MeldaVik.FiendLegion.Managers
 			Other,
 		}
 
-		public Card selectionID;
+		public Card selectedCard;
 	}
 }

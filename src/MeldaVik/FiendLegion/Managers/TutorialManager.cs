@@ -427,9 +427,9 @@ namespace MeldaVik.FiendLegion.Managers
 
         public static void EnableCells(List<int> cellsToEnable)
         {
-            foreach (var cell in cellsToEnable)
+            foreach (var cellIndex in cellsToEnable)
             {
-                BoardManager.cellMap[cell].GetComponent<Collider>().enabled = true;
+                BoardManager.cellMap[cellIndex].GetComponent<Collider>().enabled = true;
             }
         }
 
@@ -440,10 +440,10 @@ namespace MeldaVik.FiendLegion.Managers
             }
         }
 
-        public static void HighlightCell(int cell)
+        public static void HighlightCell(int cellIndex)
         {
             var highlight = UnityEngine.Object.Instantiate(UIManager.Instance.cellHighlight);
-            highlight.transform.position = BoardManager.cellMap[cell].transform.position;
+            highlight.transform.position = BoardManager.cellMap[cellIndex].transform.position;
             cellHighlights.Add(highlight);
         }
 
