@@ -16,9 +16,9 @@ namespace MeldaVik.AssetManagement
         {
             if (ignoreIfExisting)
             {
-                foreach (AnimationBase queue in _aniQueue)
+                foreach (AnimationBase queued in _aniQueue)
                 {
-                    if (queue._aniName == animation._aniName)
+                    if (queued._aniName == animation._aniName)
                     {
                         return;
                     }
@@ -52,7 +52,7 @@ namespace MeldaVik.AssetManagement
 
         public static AnimationManager Instance
         {
-            get { return _Instance as AnimationManager; }
+            get { return _Instance; }
         }
 	}
 }
