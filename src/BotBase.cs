@@ -111,7 +111,7 @@ public class BotBase : MonoBehaviour
 
     protected virtual void GetSuccessor() { }
 
-    protected virtual void GetLegalAcions() { }
+    protected virtual void GetLegalActions() { }
 
     protected float GetAverageDeckCost()
     {
@@ -148,9 +148,9 @@ public class BotBase : MonoBehaviour
     protected byte GetTotalMagicRequirement()
     {
         byte amount = 0;
-        foreach (var field in _player.CardsInField)
+        foreach (var unit in _player.CardsInField)
         {
-            amount += field.ActionManaCost;
+            amount += unit.ActionManaCost;
         }
 
         return amount;
@@ -221,9 +221,9 @@ public class BotBase : MonoBehaviour
         int vaultCount = 0;
         //this will need to be changed if we add another card with the same function as the vault
         Card vault = CardManager.GetCardFromID(47);
-        foreach (var field in _player.CardsInField)
+        foreach (var unit in _player.CardsInField)
         {
-            if (field.Card.cardID == vault.cardID)
+            if (unit.Card.cardID == vault.cardID)
             {
                 vaultCount++;
             }
@@ -350,27 +350,27 @@ public class BotBase : MonoBehaviour
 
         if (actionUnits.Count > 0)
         {
-            var target = actionUnits[0];
+            var actionUnit = actionUnits[0];
             actionUnits.RemoveAt(0);
-            if (target.unit != null && target.unit.IsDead == false)
+            if (actionUnit.unit != null && actionUnit.unit.IsDead == false)
             {
-                if (target.unit.CanAttack)
+                if (actionUnit.unit.CanAttack)
                 {
-                    if (target.unit.ActionManaCost > _player.Mana)
+                    if (actionUnit.unit.ActionManaCost > _player.Mana)
                     {
-                        Debug.LogError($"Why can magical unit {target.unit.Name} use {target.unit.Skills.Action.Name} if mana ({_player.Mana}) < action cost ({target.unit.ActionManaCost})?");
+                        Debug.LogError($"Why can magical unit {actionUnit.unit.Name} use {actionUnit.unit.Skills.Action.Name} if mana ({_player.Mana}) < action cost ({actionUnit.unit.ActionManaCost})?");
                         return;
                     }
 
-                    foreach (var unit in target.targets)
+                    foreach (var unit in actionUnit.targets)
                     {
                         if (unit != null && unit.IsDead == false)
                         {
-                            Debug.Log($"{target.unit.Name} is checking: {unit.Name}");
+                            Debug.Log($"{actionUnit.unit.Name} is checking: {unit.Name}");
 
                             var cellTargets = new List<Cell> { BoardManager.Instance.GetCellFromUnit(unit) };
 
-                            target.unit.Attack(cellTargets);
+                            actionUnit.unit.Attack(cellTargets);
 
                             CardManager.UpdateMagicCards(_player);
                             actionDelay = Time.time;
@@ -378,10 +378,10 @@ public class BotBase : MonoBehaviour
                         }
                         else
                         {
-                            target.targets.Remove(unit);
-                            if (target.targets.Count == 0)
+                            actionUnit.targets.Remove(unit);
+                            if (actionUnit.targets.Count == 0)
                                 return;
-                            actionUnits.Insert(0, target);
+                            actionUnits.Insert(0, actionUnit);
                             break;
                         }
                     }
@@ -392,7 +392,7 @@ public class BotBase : MonoBehaviour
             }
             else
             {
-                Debug.LogWarning("Attacker is dead... " + target.unit?.Name);
+                Debug.LogWarning("Attacker is dead... " + actionUnit.unit?.Name);
             }
         }
         else
@@ -489,9 +489,9 @@ public class BotBase : MonoBehaviour
                     if (chosenCellIndex > 0)
                     {
                         end = chosenPath[chosenCellIndex];
-                        byte index = BoardManager.MoveCard(BoardManager.Instance.GetCellFromUnit(unit), end, unit);
+                        byte distance = BoardManager.MoveCard(BoardManager.Instance.GetCellFromUnit(unit), end, unit);
                         Debug.Log("Gonna move " + unit.Name + " from Cell[" + start.Index + "] to Cell[" + end.Index + "]...");
-                        GameSession.MoveUnit(unit, index, _player);
+                        GameSession.MoveUnit(unit, distance, _player);
                         actionDelay = Time.time;
                     }
                     else
@@ -521,8 +521,8 @@ public class BotBase : MonoBehaviour
             return null;
         }
 
-        int randomindex = Random.Range(0, cells.Count);
-        return cells[randomindex];
+        int randomIndex = Random.Range(0, cells.Count);
+        return cells[randomIndex];
     }
 
     public List<UnitBase> GetUnitsOuttaRange(List<UnitBase> units)
@@ -637,7 +637,7 @@ public class BotBase : MonoBehaviour
         queue.Enqueue(start);
 
         // Dictionary of discovered cells and their parents.
-        Dictionary<Cell, Cell> cellQueue = new Dictionary<Cell, Cell>();
+        Dictionary<Cell, Cell> parents = new Dictionary<Cell, Cell>();
 
         Cell current = null;
         while (queue.Count > 0)
@@ -652,11 +652,11 @@ public class BotBase : MonoBehaviour
             }
             foreach (Cell neighbour in current.neighbours)
             {
-                if (!cellQueue.ContainsKey(neighbour) && (neighbour.GetOccupyingUnit() == null || direct || neighbour == end))
+                if (!parents.ContainsKey(neighbour) && (neighbour.GetOccupyingUnit() == null || direct || neighbour == end))
                 {
                     // Queue this cell and make it so that it knows who its parent is.
                     queue.Enqueue(neighbour);
-                    cellQueue.Add(neighbour, current);
+                    parents.Add(neighbour, current);
                 }
             }
         }
@@ -666,14 +666,14 @@ public class BotBase : MonoBehaviour
         List<Cell> path = new List<Cell>();
         while (current != start)
         {
-            if (!cellQueue.ContainsKey(current))
+            if (!parents.ContainsKey(current))
             {
                 UnityEngine.Debug.LogWarning("No path found from cell[" + start.Index + "] to cell[" + end.Index + "]");
                 break;
             }
 
             path.Add(current);
-            current = cellQueue[current];
+            current = parents[current];
         }
 
         if (path.Count > 0)

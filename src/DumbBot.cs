@@ -20,7 +20,7 @@ public class DumbBot : BotBase
 				DropSpecific(new List<int> { 43 }, new List<CardUnit> { card });
 			}
 			else if (phase == 0)
-				NextPhase(6);
+				NextPhase(END_PHASE);
 		}
 		else if (GameSession.Round == 2)
 		{
@@ -31,7 +31,7 @@ public class DumbBot : BotBase
 				DropSpecific(new List<int> { 34 }, new List<CardUnit> { card });
 			}
 			else if (phase == 0)
-				NextPhase(6);
+				NextPhase(END_PHASE);
 		}
 		else if (GameSession.Round == 3)
 		{
@@ -70,12 +70,12 @@ public class DumbBot : BotBase
 			{
 				if (MoveSpecific(45, 55))
 				{
-					NextPhase(6);
+					NextPhase(END_PHASE);
 				}
 			}
 		}
 		else if (phase == 0)
-			NextPhase(6);
+			NextPhase(END_PHASE);
 
 		if (Time.time < actionDelay + 1f)
 			return;
@@ -93,8 +93,8 @@ public class DumbBot : BotBase
 			return false;
 
 		UnitBase unit = BoardManager.cellMap[startCell].GetOccupyingUnit();
-		byte orientation = BoardManager.MoveCard(startCell, targetCell);
-		GameSession.MoveUnit(unit, orientation, _player);
+		byte distance = BoardManager.MoveCard(startCell, targetCell);
+		GameSession.MoveUnit(unit, distance, _player);
 		actionDelay = Time.time;
 		return true;
 	}
