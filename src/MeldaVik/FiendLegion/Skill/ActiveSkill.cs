@@ -62,11 +62,11 @@ namespace MeldaVik.FiendLegion.Skill
                     }
                     foreach (Cell target in targetCells)
                     {
-                        List<Cell> pCells = GetAttackableCells(startCell, target, enforcerRangeBonus);
+                        List<Cell> attackableCells = GetAttackableCells(startCell, target, enforcerRangeBonus);
 
-                        foreach (Cell card in pCells)
+                        foreach (Cell cell in attackableCells)
                         {
-                            cells.Add(card);
+                            cells.Add(cell);
                         }
                     }
 

@@ -14,8 +14,8 @@ namespace MeldaVik.FiendLegion.Skill
             List<Cell> requireAllyCells = new List<Cell>();
             requireAllyCells.Add(selectedCell);
 
-            List<Cell> startNeigbours = new List<Cell>();
-            List<Cell> selectedNeigbours = new List<Cell>();
+            List<Cell> startNeighbours = new List<Cell>();
+            List<Cell> selectedNeighbours = new List<Cell>();
 
             for (byte i = 0; i < 6; i++)
             {
@@ -23,21 +23,21 @@ namespace MeldaVik.FiendLegion.Skill
                 Cell neighborCell = GetCellByOffset(BoardManager.Cells, startCell, neighborOffset);
 
                 if (neighborCell != null)
-                    startNeigbours.Add(neighborCell);
+                    startNeighbours.Add(neighborCell);
 
                 neighborOffset = GetNeighbor(selectedCell, i);
                 neighborCell = GetCellByOffset(BoardManager.Cells, selectedCell, neighborOffset);
 
                 if (neighborCell != null)
-                    selectedNeigbours.Add(neighborCell);
+                    selectedNeighbours.Add(neighborCell);
             }
 
-            foreach (Cell startNeigbour in startNeigbours)
+            foreach (Cell startNeighbour in startNeighbours)
             {
-                foreach (Cell selectedNeigbour in selectedNeigbours)
+                foreach (Cell selectedNeighbour in selectedNeighbours)
                 {
-                    if (selectedNeigbour == startNeigbour)
-                        requireAllyCells.Add(startNeigbour);
+                    if (selectedNeighbour == startNeighbour)
+                        requireAllyCells.Add(startNeighbour);
                 }
             }
 

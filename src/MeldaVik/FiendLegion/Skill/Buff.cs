@@ -211,11 +211,11 @@ namespace MeldaVik.FiendLegion.Skill
 
         public static bool Contains(UnitBase unit, List<Buff> buffs)
         {
-            foreach (Buff sour in unit.buffs)
+            foreach (Buff source in unit.buffs)
             {
                 foreach (Buff dest in buffs)
                 {
-                    if (sour == dest)
+                    if (source == dest)
                     {
                         return true;
                     }

@@ -75,17 +75,17 @@ namespace MeldaVik.FiendLegion.Skill
             List<Cell> visibles = new List<Cell>();
             foreach (List<Cell> nearby in layer)
             {
-                List<Cell> vg = new List<Cell>();
+                List<Cell> emptyCells = new List<Cell>();
 
                 foreach (Cell cell in nearby)
                 {
                     if (cell.GetOccupyingUnit() == null)
                     {
-                        vg.Add(cell);
+                        emptyCells.Add(cell);
                     }
                 }
 
-                visibles.AddRange(vg);
+                visibles.AddRange(emptyCells);
             }
 
             return visibles;

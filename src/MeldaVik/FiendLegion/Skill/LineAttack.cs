@@ -92,12 +92,12 @@ namespace MeldaVik.FiendLegion.Skill
                 }
             }
 
-            List<Cell> va = new List<Cell>();
+            List<Cell> reachableCells = new List<Cell>();
             foreach (List<Cell> layer in paths)
             {
-                va.AddRange(layer);
+                reachableCells.AddRange(layer);
             }
-            return va;
+            return reachableCells;
         }
     }
 }

@@ -11,8 +11,7 @@ namespace MeldaVik.FiendLegion.Skill
         protected abstract List<Cell> GetReachableCells(List<Cell> allCells, Cell startCell, int range, int deadzone);
         public List<Cell> GetPossibleCells(Cell startCell, int range, int deadzone = 0)
         {
-            List<Cell> possibleCells = GetReachableCells(BoardManager.Cells, startCell, range, deadzone);
-            return possibleCells;
+            return GetReachableCells(BoardManager.Cells, startCell, range, deadzone);
         }
 
         public virtual List<Cell> GetValidCells(Cell startCell, Cell selectedCell, int range, int deadzone, byte splash = 0)
@@ -49,8 +48,7 @@ namespace MeldaVik.FiendLegion.Skill
         public static Offset GetNeighbor(Cell cell, byte direction)
         {
             int index = 1 - cell.Y % 2;
-            Offset result = Directions[index, direction];
-            return result;
+            return Directions[index, direction];
         }
 
         public static Cell GetCellByOffset(List<Cell> allCells, Cell cell, Offset offset)

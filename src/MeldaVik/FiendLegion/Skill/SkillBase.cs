@@ -96,7 +96,7 @@ namespace MeldaVik.FiendLegion.Skill
         {
             List<UnitBase> targets = new List<UnitBase>();
             List<Cell> cells = new List<Cell>();
-            List<UnitBase> cs = new List<UnitBase>();
+            List<UnitBase> passiveTargets = new List<UnitBase>();
 
             if (OperationArea != null)
             {
@@ -104,10 +104,10 @@ namespace MeldaVik.FiendLegion.Skill
 
                 foreach (Cell cell in cells)
                 {
-                    var u = cell.GetOccupyingUnit();
-                    if (u != null)
+                    var unit = cell.GetOccupyingUnit();
+                    if (unit != null)
                     {
-                        targets.Add(u);
+                        targets.Add(unit);
                     }
                 }
             }
@@ -115,7 +115,7 @@ namespace MeldaVik.FiendLegion.Skill
             {
                 if (AffectsSelf)
                 {
-                    cs.Add(enforcer);
+                    passiveTargets.Add(enforcer);
                 }
 
                 if (enforcer.CurAttacker != null)
@@ -125,12 +125,12 @@ namespace MeldaVik.FiendLegion.Skill
                     {
                         if (BoardManager.Instance.GetUnitsDistance(enforcer, enforcer.CurAttacker) <= Range)
                         {
-                            cs.Add(enforcer.CurAttacker);
+                            passiveTargets.Add(enforcer.CurAttacker);
                         }
                     }
                 }
 
-                targets = cs;
+                targets = passiveTargets;
             }
 
             for (int i = 0; i < targets.Count; i++)

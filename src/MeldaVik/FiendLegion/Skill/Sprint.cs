@@ -22,11 +22,11 @@ namespace MeldaVik.FiendLegion.Skill
             player.MovePoint = Mathf.Min(player.MovePoint, player.staminaLimit);
             player.MovePoint = Mathf.Max(player.MovePoint, 0);
             GameManager.UpdateMovementPoint(player, -1);
-            foreach (var my in player.CardsInField)
+            foreach (var unit in player.CardsInField)
             {
-                if (my.CanMove)
+                if (unit.CanMove)
                 {
-                    my.HighlightOn(HighlightType.Operatable);
+                    unit.HighlightOn(HighlightType.Operatable);
                 }
             }
         }
