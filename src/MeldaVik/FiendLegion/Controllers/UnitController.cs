@@ -86,8 +86,8 @@ namespace MeldaVik.FiendLegion.Controllers
 				{
 					Vector3 cell = new Vector3(Cell.CurCellMouseIn.transform.position.x, 0, Cell.CurCellMouseIn.transform.position.z);
 					Vector3 target = new Vector3(DeltaHandler.targetPos.x, 0, DeltaHandler.targetPos.z);
-					float cost = Vector3.Distance(target, cell);
-					float pullRate = cost * 1f;
+					float distance = Vector3.Distance(target, cell);
+					float pullRate = distance * 1f;
 
 					DeltaHandler.SetTargetPos(DeltaHandler.targetPos + (new Vector3(Cell.CurCellMouseIn.transform.position.x, 0, Cell.CurCellMouseIn.transform.position.z) - new Vector3(DeltaHandler.targetPos.x, 0, DeltaHandler.targetPos.z)) * pullRate);
 				}
@@ -214,9 +214,9 @@ namespace MeldaVik.FiendLegion.Controllers
 		#region Select and Action
 		protected void SelectUnit()
 		{
-			UnitBase temp = BoardManager.CurUnit;
+			UnitBase previousUnit = BoardManager.CurUnit;
 			BoardManager.DeselectUnit(BoardManager.CurUnit);
-			if (temp == _unit)
+			if (previousUnit == _unit)
 				return;
 			
 			HighlightOn(HighlightType.Chosen);
@@ -245,10 +245,10 @@ namespace MeldaVik.FiendLegion.Controllers
 					GameManager.ChangeState(GameState.Wait);
 
 					// If the unit is casting a spell that consumes magic power, than we should display mana consumption.
-					CardUnit CardUnit = _unit as CardUnit;
-					if (CardUnit != null)
+					CardUnit cardUnit = _unit as CardUnit;
+					if (cardUnit != null)
 					{
-						if (CardUnit.NoMana)
+						if (cardUnit.NoMana)
 						{
 							GameManager.ShowManaCost(_unit.ActionManaCost);
 						}

@@ -205,25 +205,25 @@ namespace MeldaVik.FiendLegion.Unit
         
         protected override void ShowDamage(int damage)
         {
-            TextMeshProUGUI damageComponent = _damage.instance.GetComponent<TextMeshProUGUI>();
+            TextMeshProUGUI damageText = _damage.instance.GetComponent<TextMeshProUGUI>();
 
             _damage.Position = _damage.startPos;
             _damage.instance.transform.localScale = _damage.startScale;
             _damage.instance.SetActive(true);
             if (damage > 0)
             {
-                damageComponent.text = "-" + damage;
-                damageComponent.color = Color.red;
+                damageText.text = "-" + damage;
+                damageText.color = Color.red;
             }
             else if (damage < 0)
             {
-                damageComponent.text = "+" + -damage;
-                damageComponent.color = Color.green;
+                damageText.text = "+" + -damage;
+                damageText.color = Color.green;
             }
             else
             {
-                damageComponent.text = "0";
-                damageComponent.color = Color.white;
+                damageText.text = "0";
+                damageText.color = Color.white;
             }
             _damage.instance.Tween("damage" + unitID, _damage.startPos, _damage.endPos, 0.6f, TweenScaleFunctions.QuadraticEaseOut, t2 =>
             {
@@ -232,9 +232,9 @@ namespace MeldaVik.FiendLegion.Unit
             });
             _damage.instance.Tween("damage_alpha" + unitID, 0f, 1f, 2.0f, TweenScaleFunctions.Linear, t2 =>
             {
-                Color temp = _damage.instance.GetComponent<TextMeshProUGUI>().color;
-                temp.a = 1 - t2.CurrentProgress;
-                _damage.instance.GetComponent<TextMeshProUGUI>().color = temp;
+                Color colour = _damage.instance.GetComponent<TextMeshProUGUI>().color;
+                colour.a = 1 - t2.CurrentProgress;
+                _damage.instance.GetComponent<TextMeshProUGUI>().color = colour;
             }, t =>
             {
                 _damage.instance.SetActive(false);

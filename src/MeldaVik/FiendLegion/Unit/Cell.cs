@@ -199,7 +199,7 @@ namespace MeldaVik.FiendLegion.Unit
                     break;
 
                 case TileType.Contested:
-                    spriteRenderer.color = Color.Lerp(PlayerManager.Instance.MainPlayerSession.colour, Managers.PlayerManager.Instance.GetOppoPlayerSession().colour, 0.5f);
+                    spriteRenderer.color = Color.Lerp(PlayerManager.Instance.MainPlayerSession.colour, PlayerManager.Instance.GetOppoPlayerSession().colour, 0.5f);
                     break;
 
                 default:

@@ -99,8 +99,7 @@ namespace MeldaVik.FiendLegion.Unit {
             BoardManager.UpdateControlArea();
         }
         public List<Cell> GetControlArea() {
-            List<Cell> cells = controlArea.GetPossibleCells(BoardManager.Instance.GetCellFromUnit(this), controlRange);
-            return cells;
+            return controlArea.GetPossibleCells(BoardManager.Instance.GetCellFromUnit(this), controlRange);
         }
 
         public void StartActive() {

@@ -270,12 +270,12 @@ namespace MeldaVik.FiendLegion.Unit
                     Skills.OnStartTurn.Trigger(this, null);
             }
 
-            var attackDamage = 0;
+            var poisonDamage = 0;
             foreach (var buff in buffs)
             {
                 if (buff.attribute.Attr == AttrType.Poison)
                 {
-                    attackDamage += buff.attribute.Offset;
+                    poisonDamage += buff.attribute.Offset;
                 }
                 else if (buff.attribute.Attr == AttrType.Decay &&
                          buff.duration <= 1)
@@ -295,9 +295,9 @@ namespace MeldaVik.FiendLegion.Unit
                     Controller.artwork.color = Color.white;
                 }
 
-                if (attackDamage > 0)
+                if (poisonDamage > 0)
                 {
-                    OnAttacked(this, attackDamage);
+                    OnAttacked(this, poisonDamage);
                 }
             }
         }
@@ -446,8 +446,8 @@ namespace MeldaVik.FiendLegion.Unit
 
         public void Ungroup()
         {
-            var ca = Skills.Group.Operation as ChangeAttribute;
-            if (ca != null)
+            var changeAttribute = Skills.Group.Operation as ChangeAttribute;
+            if (changeAttribute != null)
             {
                 var list = Skills.Group.GetTargets(this);
                 foreach (var unit in list)
