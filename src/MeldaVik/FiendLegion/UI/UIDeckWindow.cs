@@ -1344,7 +1344,7 @@ namespace MeldaVik.FiendLegion.UI
             var gMsg = JsonUtility.FromJson<GambleReturnMessage>(data);
 
             UIPackOpenPanel popup = UIManager.Instance.LoadAndOpenWindow(StaticStrings.UIPrefab + LocalizationManager.SystemLanguage + "/" + StaticStrings.GetFilePath(FilePath.UI_PackPanel),null) as UIPackOpenPanel;
-            popup.RecieveItems(gMsg.Items, gMsg.Quantities, 0.5f);
+            popup.ReceiveItems(gMsg.Items, gMsg.Quantities, 0.5f);
 
             // SUCCESS
             if (gMsg.Code == 1)

@@ -59,7 +59,7 @@ namespace MeldaVik.FiendLegion.UI
             }
         }
 
-        public void RecieveItems(List<Item> items, List<uint> quantities, float delay)
+        public void ReceiveItems(List<Item> items, List<uint> quantities, float delay)
         {
             var player = PlayerManager.MainPlayerEntity;
             for (int i = 0; i < items.Count; ++i)
@@ -84,10 +84,10 @@ namespace MeldaVik.FiendLegion.UI
             }
 
             displayTimer = TimeManager.Instance.RegisterTimer(delay,
-                                                        new System.Action(() => DisplayRecievedItems(items, quantities)));
+                                                        new System.Action(() => DisplayReceivedItems(items, quantities)));
         }
 
-        private void DisplayRecievedItems(List<Item> items, List<uint> quantities)
+        private void DisplayReceivedItems(List<Item> items, List<uint> quantities)
         {
             Delta delta = null;
             GameObject obj = null;

@@ -206,7 +206,7 @@ namespace MeldaVik.FiendLegion.UI
                     break;
             }
 
-            openState.RecieveItems(packMessage.Items, packMessage.Quantities, itemDelay);
+            openState.ReceiveItems(packMessage.Items, packMessage.Quantities, itemDelay);
         }
 
         void OnCouponReturn(string data)
@@ -222,7 +222,7 @@ namespace MeldaVik.FiendLegion.UI
                 UIPackOpenPanel openState = UIManager.Instance.LoadAndOpenWindow(string.Concat(StaticStrings.UIPrefab, LocalizationManager.SystemLanguage, "/", StaticStrings.GetFilePath(FilePath.UI_PackPanel)), null) as UIPackOpenPanel;
 
                 openState.DisplayOpenEffects(efxTier3);
-                openState.RecieveItems(packMessage.Items, packMessage.Quantities, itemDelay);
+                openState.ReceiveItems(packMessage.Items, packMessage.Quantities, itemDelay);
 
             }
         }
