@@ -1335,7 +1335,7 @@ namespace MeldaVik.FiendLegion.UI
             items.Add(new Item(ItemType.Currency, (int)CurrencyType.Shards, string.Empty, 0, CurrencyType.Null));
             quantities.Add((uint)gambleCurrency);
 
-            NetworkManager.SendNetWorkMessage(new GambleMessage(1, items, quantities), NetworkMessageType.Gamble);
+            NetworkManager.SendNetWorkMessage(new GambleMessage(GambleMessage.GAMBLE, items, quantities), NetworkMessageType.Gamble);
             craftPanel.button.interactable = false;
         }
 
@@ -1347,7 +1347,7 @@ namespace MeldaVik.FiendLegion.UI
             popup.ReceiveItems(gMsg.Items, gMsg.Quantities, 0.5f);
 
             // SUCCESS
-            if (gMsg.Code == 1)
+            if (gMsg.Code == GambleMessage.GAMBLE)
             {
                 // Clear deck in scrollview and data.
                 PlayerManager.RemoveCards(craftDeck.Cards);
@@ -1365,7 +1365,7 @@ namespace MeldaVik.FiendLegion.UI
                 UpdateGambleCurrency(-gambleCurrency);
                 return;
             }
-            else if (gMsg.Code == 2)
+            else if (gMsg.Code == GambleMessage.DISENCHANT)
             {
                 // Clear disenchant deck in scrollview and data.
                 PlayerManager.RemoveCards(disenchantDeck.Cards);
@@ -1396,7 +1396,7 @@ namespace MeldaVik.FiendLegion.UI
                 quantities.Add(card.Object.Quantity);
             }
 
-            NetworkManager.SendNetWorkMessage(new GambleMessage(2, items, quantities), NetworkMessageType.Gamble);
+            NetworkManager.SendNetWorkMessage(new GambleMessage(GambleMessage.DISENCHANT, items, quantities), NetworkMessageType.Gamble);
             disenchantPanel.button.interactable = false;
         }
 

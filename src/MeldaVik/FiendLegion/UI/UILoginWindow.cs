@@ -103,11 +103,11 @@ namespace MeldaVik.FiendLegion.UI
             if (authMsg.Code > 0)
             {
                 OnClose();
-                if (authMsg.Code == 2)
+                if (authMsg.Code == UserAuthMessage.LOGIN_SUCCESS)
                 {
                     msg = "Logged in successfully.";
                 }
-                else if (authMsg.Code == 1)
+                else if (authMsg.Code == UserAuthMessage.REGISTER_SUCCESS)
                 {
                     msg = "Registered account successfully.";
                 }
@@ -164,7 +164,7 @@ namespace MeldaVik.FiendLegion.UI
                 registerLoading.SetActive(false);
             }
 
-            UIManager.Instance.LoadAndOpenWindow(StaticStrings.UIPrefab + LocalizationManager.SystemLanguage + "/" + StaticStrings.GetFilePath(FilePath.UI_ConfirmPanel), new PopupArgs(msg, 1));
+            UIManager.Instance.LoadAndOpenWindow(StaticStrings.UIPrefab + LocalizationManager.SystemLanguage + "/" + StaticStrings.GetFilePath(FilePath.UI_ConfirmPanel), new PopupArgs(msg, PopupArgs.ACCEPT));
             return true;
         }
     }
