@@ -48,11 +48,11 @@ namespace MeldaVik.FiendLegion.UI
         [System.Serializable]
         public class Slot
         {
-            public Slot(int index, int cardID, CardInDeckController obj)
+            public Slot(int index, int cardID, CardInDeckController controller)
             {
                 Index = index;
                 CardID = cardID;
-                Object = obj;
+                Object = controller;
             }
 
             public int Index;
@@ -281,14 +281,14 @@ namespace MeldaVik.FiendLegion.UI
             disenchantDeck.Saved = true;
         }
 
-        private void ClearSlots(List<UIDeckWindow.Slot> slot)
+        private void ClearSlots(List<UIDeckWindow.Slot> slots)
         {
-            for (int i = 0; i < slot.Count; ++i)
+            for (int i = 0; i < slots.Count; ++i)
             {
-                slot[i].CardID = -1;
-                slot[i].Object.gameObject.SetActive(false);
+                slots[i].CardID = -1;
+                slots[i].Object.gameObject.SetActive(false);
             }
-            slot.Clear();
+            slots.Clear();
 
             UpdateScrollView();
             UpdateDeckScrollView();
@@ -302,12 +302,12 @@ namespace MeldaVik.FiendLegion.UI
             ModifiedDeck();
             foreach(var card in _cardModelPool)
             {
-                var q = _cardsCount[card.GetComponent<CardInDeckController>().Card];
-                card.GetComponent<CardInDeckController>().Quantity = q;
+                var count = _cardsCount[card.GetComponent<CardInDeckController>().Card];
+                card.GetComponent<CardInDeckController>().Quantity = count;
                 var txt = card.GetComponent<DragDropCard>().Quantity.textMesh;
-                txt.text = q.ToString();
+                txt.text = count.ToString();
 
-                if (q != 0)
+                if (count != 0)
                     MaskCard(card, false);
             }
         }
@@ -375,20 +375,20 @@ namespace MeldaVik.FiendLegion.UI
 
         public void SubtractCollectionFromDecks()
         {
-            var dict = new Dictionary<Card, HashSet<ushort>>();
+            var deckQuantities = new Dictionary<Card, HashSet<ushort>>();
 
-            foreach (var d in _decks)
+            foreach (var deck in _decks)
             {
-                foreach (var pc in d.Cards)
+                foreach (var pc in deck.Cards)
                 {
-                    if (!dict.ContainsKey(pc.Config))
-                        dict.Add(pc.Config, new HashSet<ushort>());
+                    if (!deckQuantities.ContainsKey(pc.Config))
+                        deckQuantities.Add(pc.Config, new HashSet<ushort>());
 
-                    dict[pc.Config].Add(pc.Quantity);
+                    deckQuantities[pc.Config].Add(pc.Quantity);
                 }
             }
 
-            foreach (var kvp in dict)
+            foreach (var kvp in deckQuantities)
             {
                 _cardsCount[kvp.Key] -= kvp.Value.Max();
             }
@@ -400,29 +400,29 @@ namespace MeldaVik.FiendLegion.UI
             }
         }
 
-        public void EnterCardDeck(CardInDeckController deck, int deckID)
+        public void EnterCardDeck(CardInDeckController deck, int deckIndex)
         {
             //Show card panel
             currentView = CardDeckView;
             targetPanel = cardPanel;
             targetPanel.canvasGroup.blocksRaycasts = true;
 
-            bool _mustLoad = false;
+            bool mustLoad = false;
 
-            if(_prevDeckIndex != deckID)
+            if(_prevDeckIndex != deckIndex)
             {
                 ClearSlots(_availableCardSlot);
-                _mustLoad = true;
+                mustLoad = true;
             }
 
-            _curDeckIndex = deckID;
-            _prevDeckIndex = deckID;
+            _curDeckIndex = deckIndex;
+            _prevDeckIndex = deckIndex;
             _curDeckSlot = deck;
             refSlot = cardPanel.defaultSlot;
-            targetDeck = PlayerManager.GetCopiedDeck(_decks[deckID]);
+            targetDeck = PlayerManager.GetCopiedDeck(_decks[deckIndex]);
             DeckName.text = targetDeck.Name;
 
-            if (_mustLoad)
+            if (mustLoad)
             LoadCardsInDeck();
 
             SubtractCollectionFromTargetDeck();
@@ -474,33 +474,33 @@ namespace MeldaVik.FiendLegion.UI
         public void CycleSidePanel(int direction)
         {
             int prev = sidePanels.IndexOf(targetPanel);
-            int t = prev;
+            int index = prev;
             do
             {
-                t += direction;
+                index += direction;
 
                 //Cap at 0.
                 if (!cyclicalSidePanel)
                 {
-                    t = Mathf.Max(t, 0);
-                    t = Mathf.Min(t, sidePanels.Count - 1);
+                    index = Mathf.Max(index, 0);
+                    index = Mathf.Min(index, sidePanels.Count - 1);
                 }
 
-                if (t < 0)
+                if (index < 0)
                 {
-                    t = sidePanels.Count - 1;
+                    index = sidePanels.Count - 1;
                     sidePanelTarget.transform.localPosition = new Vector3(-sidePanelTarget.GetComponent<RectTransform>().rect.width * 2.0f, 0, 0);
                 }
-                else if (t > sidePanels.Count - 1)
+                else if (index > sidePanels.Count - 1)
                 {
-                    t = 0;
+                    index = 0;
                     sidePanelTarget.transform.localPosition = new Vector3(sidePanelTarget.GetComponent<RectTransform>().rect.width * 2.0f, 0, 0);
                 }
             }
-            while (sidePanels[t].row != 0);
+            while (sidePanels[index].row != 0);
 
             targetPanel.canvasGroup.blocksRaycasts = false;
-            targetPanel = sidePanels[t];
+            targetPanel = sidePanels[index];
             targetPanel.openMethod.Invoke();
             sidePanelTarget.SetTargetPos( -(targetPanel.panel.localPosition), -1);
             targetPanel.canvasGroup.blocksRaycasts = true;
@@ -605,24 +605,24 @@ namespace MeldaVik.FiendLegion.UI
 
         public void OnMouseHover(CardInDeckController slot, bool active)
         {
-            var _card = _hoverCard;
+            var hoverCard = _hoverCard;
             if (active)
             {
-                _card.transform.position = new Vector3(LeftPanel.position.x, slot.transform.position.y, 0);
-                _card.transform.localPosition += new Vector3(hoverCardOffset.x, hoverCardOffset.y, 0);
-                _card.transform.localPosition -= new Vector3(hoverCardShift.x, hoverCardShift.y, 0);
-                _card.transform.localScale = Vector3.one * hoverCardScale;
+                hoverCard.transform.position = new Vector3(LeftPanel.position.x, slot.transform.position.y, 0);
+                hoverCard.transform.localPosition += new Vector3(hoverCardOffset.x, hoverCardOffset.y, 0);
+                hoverCard.transform.localPosition -= new Vector3(hoverCardShift.x, hoverCardShift.y, 0);
+                hoverCard.transform.localScale = Vector3.one * hoverCardScale;
                
-                SetupHoverCard(slot.Card, _card);
+                SetupHoverCard(slot.Card, hoverCard);
 
-                var d = _card.GetComponent<DragDropCard>().deltaHandler;
+                var d = hoverCard.GetComponent<DragDropCard>().deltaHandler;
                 d.InitDefault(0.8f, 0.8f);
                 d.targetPos += new Vector3(hoverCardShift.x, hoverCardShift.y, 0);
                 d.SetTargetScale(Vector3.one * (hoverCardScale + hoverCardScaleInc), DELTA_MOD_CARD_ZOOM);
             }
             else
             {
-                _card.SetActive(false);
+                hoverCard.SetActive(false);
             }
         }
 
@@ -833,8 +833,8 @@ namespace MeldaVik.FiendLegion.UI
             
             ModifiedDeck();
             ShowFx(_cardModelPool[card.Index], slot);
-            var textMD = _cardModelPool[card.Index].GetComponent<DragDropCard>().Quantity.textMesh;
-			textMD.text = card.Quantity.ToString();
+            var quantityText = _cardModelPool[card.Index].GetComponent<DragDropCard>().Quantity.textMesh;
+			quantityText.text = card.Quantity.ToString();
 			if (_cardsCount[card.Card] == 0)
 			{
 				MaskCard(_cardModelPool[card.Index], true);
@@ -889,9 +889,9 @@ namespace MeldaVik.FiendLegion.UI
             if (card != null)
             {
                 MaskCard(card, false);
-                var q = _cardsCount[slot.Card];
-                card.GetComponent<CardInDeckController>().Quantity = q;
-                card.GetComponent<DragDropCard>().SetQuantity(q);
+                var count = _cardsCount[slot.Card];
+                card.GetComponent<CardInDeckController>().Quantity = count;
+                card.GetComponent<DragDropCard>().SetQuantity(count);
             }
         }
 
@@ -927,8 +927,8 @@ namespace MeldaVik.FiendLegion.UI
             var effectInst = FXManager.Instance.AddEffectToPlay(AddToDeckFx, null, false, info);
 
             // Change fx color.
-            var pt = effectInst.Instance.GetComponentInChildren<ParticleSystem>(true);
-            main = pt.main;
+            var particles = effectInst.Instance.GetComponentInChildren<ParticleSystem>(true);
+            main = particles.main;
             main.startColor = slot.Object.Card.tier.colour;
 
             TimeManager.Instance.RegisterTimer(AddToDeckFx.Duration - 0.1f, () =>
@@ -1054,9 +1054,9 @@ namespace MeldaVik.FiendLegion.UI
 			}
 			foreach (var card in _cardModelPool)
 			{
-				var num = _cardsCount[card.GetComponent<CardInDeckController>().Card];
-                card.GetComponent<CardInDeckController>().UpdateQuantity(num);
-				if (num != 0)
+				var count = _cardsCount[card.GetComponent<CardInDeckController>().Card];
+                card.GetComponent<CardInDeckController>().UpdateQuantity(count);
+				if (count != 0)
 				{
 					MaskCard(card, false);
 				}
@@ -1124,12 +1124,12 @@ namespace MeldaVik.FiendLegion.UI
             PrevPageBtn.SetActive(!(_curPageNo <= 1));
         }
 
-        void SetupHoverCard(Card card, GameObject gameObject)
+        void SetupHoverCard(Card card, GameObject hoverCard)
         {
             if (card != null)
             {
-                gameObject.GetComponent<DragDropCard>().SetCard(card);
-                gameObject.SetActive(true);
+                hoverCard.GetComponent<DragDropCard>().SetCard(card);
+                hoverCard.SetActive(true);
             }
         }
 
@@ -1140,24 +1140,24 @@ namespace MeldaVik.FiendLegion.UI
             _cardModelPool[index].GetComponent<CardInDeckController>().Card = card;
 
             _cardModelPool[index].GetComponent<CardInDeckController>().Quantity = cardNum;
-            var card_go = _cardModelPool[index];
-            card_go.transform.eulerAngles = Vector3.zero;
-            var dcard = card_go.GetComponent<DragDropCard>();
+            var cardModel = _cardModelPool[index];
+            cardModel.transform.eulerAngles = Vector3.zero;
+            var dcard = cardModel.GetComponent<DragDropCard>();
 
 			var d = dcard.deltaHandler;
 			d.InitDefault(0.8f, 0.8f);
 
-            card_go.SetActive(true);
+            cardModel.SetActive(true);
 
             dcard.SetCard(card);
         
 			// Check if card is unlocked.
 			if (card.Unlocked)
 			{
-                var slot_controller = card_go.GetComponent<CardInDeckController>();
-                slot_controller.Card = card;
+                var slotController = cardModel.GetComponent<CardInDeckController>();
+                slotController.Card = card;
 
-                MaskCard(card_go, cardNum == 0 || _allMasked);
+                MaskCard(cardModel, cardNum == 0 || _allMasked);
 				dcard.Quantity.SetActive(true);
 				dcard.Quantity.textMesh.text = cardNum.ToString();				
 				dcard.Mana.SetActive(true);
@@ -1204,15 +1204,15 @@ namespace MeldaVik.FiendLegion.UI
             slot.Object.Quantity = 1;
 
             // Set attributes here.
-            var gameObject = slot.Object.gameObject;
-            gameObject.GetChildComponent<TextMeshProUGUI>("CardImage/ManaCost").text = card.ManaCost.ToString();
-            gameObject.GetChildComponent<TextMeshProUGUI>(DeckCardNumberPath).text = slot.Object.Quantity.ToString();
-            Image cardFrameImage = gameObject.GetChildComponent<Image>("CardImage");
+            var slotObject = slot.Object.gameObject;
+            slotObject.GetChildComponent<TextMeshProUGUI>("CardImage/ManaCost").text = card.ManaCost.ToString();
+            slotObject.GetChildComponent<TextMeshProUGUI>(DeckCardNumberPath).text = slot.Object.Quantity.ToString();
+            Image cardFrameImage = slotObject.GetChildComponent<Image>("CardImage");
             cardFrameImage.sprite = card.tier.deckSlotFrame;
-            var _tabImg = gameObject.GetChild("CardTabImage");
-            _tabImg.GetComponent<Image>().sprite = card.DeckSprite;
+            var tabImage = slotObject.GetChild("CardTabImage");
+            tabImage.GetComponent<Image>().sprite = card.DeckSprite;
 
-            gameObject.GetChild(RemoveCardFxPath).SetActive(false);
+            slotObject.GetChild(RemoveCardFxPath).SetActive(false);
             
             return slot;
         }
@@ -1264,10 +1264,10 @@ namespace MeldaVik.FiendLegion.UI
         {
 
             // Count the number of unlocked cards in each tier.
-            HashSet<Card>[] card = new HashSet<Card>[cardTiers.Count];
-            for (ushort i = 0; i < card.Length; ++i)
+            HashSet<Card>[] unlockedCards = new HashSet<Card>[cardTiers.Count];
+            for (ushort i = 0; i < unlockedCards.Length; ++i)
             {
-                card[i] = new HashSet<Card>();
+                unlockedCards[i] = new HashSet<Card>();
             }
 
             ICollection<Card> cards = CardManager.Instance.GetAllCards();
@@ -1276,19 +1276,19 @@ namespace MeldaVik.FiendLegion.UI
             foreach (Card c in cards)
             {
                 if (c.Unlocked)
-                    card[c.tier.level - 1].Add(c);
+                    unlockedCards[c.tier.level - 1].Add(c);
             }
 
             // Setup filter UI.
             foreach (CardTier tier in cardTiers)
             {
-                UIDeckTab button = Instantiate(deckTab, deckTab.transform.parent);
-                button.onPress += ShowTab;
-                button.Init(tier);
+                UIDeckTab tab = Instantiate(deckTab, deckTab.transform.parent);
+                tab.onPress += ShowTab;
+                tab.Init(tier);
 
                 CardFilter filter = new CardFilter();
-                filter.quantity = (ushort)card[tier.level -1].Count;
-                filter.tab = button;
+                filter.quantity = (ushort)unlockedCards[tier.level -1].Count;
+                filter.tab = tab;
                 cardFilters.Add(filter);
             }
 
@@ -1405,8 +1405,8 @@ namespace MeldaVik.FiendLegion.UI
 			var cardDataList = new List<CardData>();
 			foreach (var card in targetDeck.Cards)
 			{
-                var aux = new CardData(card.Config.cardID, card.Quantity);
-				cardDataList.Add(aux);
+                var cardData = new CardData(card.Config.cardID, card.Quantity);
+				cardDataList.Add(cardData);
 			}
             NetworkManager.SendNetWorkMessage(new DeckInfo(2, cardDataList, targetDeck.DeckID, targetDeck.Name), NetworkMessageType.Deck);
         }
