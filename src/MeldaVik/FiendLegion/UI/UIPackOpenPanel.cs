@@ -90,7 +90,7 @@ namespace MeldaVik.FiendLegion.UI
         private void DisplayReceivedItems(List<Item> items, List<uint> quantities)
         {
             Delta delta = null;
-            GameObject obj = null;
+            GameObject itemObject = null;
             
             for (int i = 0; i < items.Count; ++i)
             {
@@ -101,12 +101,12 @@ namespace MeldaVik.FiendLegion.UI
                     if (items[i].ItemID == (uint)CurrencyType.Shards)
                     {
                         // Add shard prefab
-                        obj = Instantiate(shardPrefab);
-                        itemObjects.Add(obj);
+                        itemObject = Instantiate(shardPrefab);
+                        itemObjects.Add(itemObject);
                         // Hook delta component
-                        delta = obj.AddComponent<Delta>();
-                        GameObjectHelper.SetLayer(obj, "ActionUI");
-                        TextMeshProUGUI text = GameObjectHelper.GetChildComponent<TextMeshProUGUI>(obj, "Text");
+                        delta = itemObject.AddComponent<Delta>();
+                        GameObjectHelper.SetLayer(itemObject, "ActionUI");
+                        TextMeshProUGUI text = GameObjectHelper.GetChildComponent<TextMeshProUGUI>(itemObject, "Text");
                         text.text = quantities[i].ToString();
                     }
                     else
@@ -116,13 +116,13 @@ namespace MeldaVik.FiendLegion.UI
                 {
                     // Add card prefab
                     Card card = CardManager.GetCardFromID((ushort)items[i].ItemID);
-                    obj = Instantiate(cardPrefab);
-                    GameObjectHelper.SetLayer(obj, "ActionUI");
+                    itemObject = Instantiate(cardPrefab);
+                    GameObjectHelper.SetLayer(itemObject, "ActionUI");
 
                     // Check for valid cards
                     if (card != null)
                     {
-                        DragDropCard cardComponent = obj.GetComponent<DragDropCard>();
+                        DragDropCard cardComponent = itemObject.GetComponent<DragDropCard>();
                         cardComponent.SetCard(card);
 
                         if (quantities[i] > 1)
@@ -134,22 +134,22 @@ namespace MeldaVik.FiendLegion.UI
                     else
                         Debug.LogWarning("Received an invalid card with an ItemID of " + items[i].ItemID);
 
-                    itemObjects.Add(obj);
+                    itemObjects.Add(itemObject);
 
                     // Hook delta component
-                    delta = obj.GetComponent<DragDropCard>().deltaHandler;
+                    delta = itemObject.GetComponent<DragDropCard>().deltaHandler;
 
                     if (card != null && card.tier.level == 3)
                     {
-                        Instantiate(efxTier3Card.Prefab, obj.transform);
+                        Instantiate(efxTier3Card.Prefab, itemObject.transform);
                     }
 
-                    obj.GetComponent<DragDropCard>().rayReceiver.enabled = false;
+                    itemObject.GetComponent<DragDropCard>().rayReceiver.enabled = false;
                 }
 
-                obj.transform.SetParent(transform);
-                obj.transform.localPosition = targetPos * itemSeparationStartScale;
-                obj.transform.localScale = Vector3.one * itemScaleStart;
+                itemObject.transform.SetParent(transform);
+                itemObject.transform.localPosition = targetPos * itemSeparationStartScale;
+                itemObject.transform.localScale = Vector3.one * itemScaleStart;
 
                 delta.SetTargetPos(targetPos, 0.8f);
                 delta.SetTargetScale(Vector3.one * itemScaleEnd, 0.8f);
