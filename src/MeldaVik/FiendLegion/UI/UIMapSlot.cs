@@ -13,10 +13,10 @@ namespace MeldaVik.FiendLegion.UI
         public Image preview;
         public Image selection;
 
-        public void SetMap(Level m)
+        public void SetMap(Level map)
         {
-            this.map = m;
-            mapName.Localize(m.Name);
+            this.map = map;
+            mapName.Localize(map.Name);
             preview.sprite = map.preview;
         }
     }
