@@ -18,7 +18,7 @@ namespace MeldaVik.FiendLegion.UI
             for (int i = 0; i < Enum.GetNames(typeof(PlayerColour)).Length; i++)
             {
                 UIColourSlot slot = Instantiate<UIColourSlot>(colourSlot, colourSlot.transform.parent);
-                slot.SetColour((PlayerColour)(byte)i, PlayerManager.GetColour((PlayerColour)(byte)i));
+                slot.SetColour((PlayerColour)i, PlayerManager.GetColour((PlayerColour)i));
                 colourSlots.Add(slot);
             }
             colourSlot.gameObject.SetActive(false);
