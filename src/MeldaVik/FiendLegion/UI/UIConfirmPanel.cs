@@ -39,9 +39,9 @@ namespace MeldaVik.FiendLegion.UI
                 if (args != null)
                 {
                     message.text = args.Message;
-                    foreach (var i in arrangements)
+                    foreach (var arrangement in arrangements)
                     {
-                        i.Value.SetActive(false);
+                        arrangement.Value.SetActive(false);
                     }
                     arrangements[args.Arrangement].SetActive(true);
                 }
