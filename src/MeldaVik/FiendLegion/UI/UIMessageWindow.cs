@@ -9,15 +9,15 @@ namespace MeldaVik.FiendLegion.UI
     {
         public TMPro.TextMeshProUGUI Message;
 
-        private string _oriText;
+        private string _originalText;
         private byte _dots = 0;
         private Timer _timer;
 
         public override void OnOpen(object message)
         {
             base.OnOpen();
-            _oriText = message as string;
-            Message.text = _oriText;
+            _originalText = message as string;
+            Message.text = _originalText;
             if (Message.text.ToLower().Contains("connecting"))
             {
                 _timer = TimeManager.Instance.RegisterTimer(0.45f, () => AnimateDots(), null, true);
@@ -50,7 +50,7 @@ namespace MeldaVik.FiendLegion.UI
             }
 
             _dots++;
-            Message.text = _oriText + dot;
+            Message.text = _originalText + dot;
         }
     }
 }
