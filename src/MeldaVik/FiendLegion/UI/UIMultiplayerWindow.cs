@@ -180,9 +180,9 @@ namespace MeldaVik.FiendLegion.UI
             }
         }
 
-        private void UpdateColour(PlayerColour col)
+        private void UpdateColour(PlayerColour colour)
         {
-            colourSlot.SetColour(col, PlayerManager.GetColour(col));
+            colourSlot.SetColour(colour, PlayerManager.GetColour(colour));
         }
 
         private void OnPlayerData(string returnData)
