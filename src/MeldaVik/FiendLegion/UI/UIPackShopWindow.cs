@@ -86,9 +86,9 @@ namespace MeldaVik.FiendLegion.UI
                 cardPacks[i].SetValue(DataManager.CardCoinCost[i]);
             }
 
-            foreach (var obj in panels)
+            foreach (var panel in panels)
             {
-                panelStartPositions.Add(obj.transform.localPosition);
+                panelStartPositions.Add(panel.transform.localPosition);
             }
         }
 
@@ -252,15 +252,15 @@ namespace MeldaVik.FiendLegion.UI
 
         bool OnShopRefresh(Message message)
         {
-            ShopRefreshMessage value = message as ShopRefreshMessage;
+            ShopRefreshMessage refreshMessage = message as ShopRefreshMessage;
 
-            var shopItem = shopItems[value.index];
-            shopItem.name.text = value.name;
+            var shopItem = shopItems[refreshMessage.index];
+            shopItem.name.text = refreshMessage.name;
             if (shopItem.desc)
             {
-                shopItem.desc.text = value.desc;
+                shopItem.desc.text = refreshMessage.desc;
             }
-            shopItem.price.text = value.price;
+            shopItem.price.text = refreshMessage.price;
             return true;
         }
 
