@@ -258,9 +258,9 @@ namespace MeldaVik.FiendLegion.UI
                 s.button.colors = color;
             }
 
-            ColorBlock c = slot.button.colors;
-            c.normalColor = Color.white;
-            slot.button.colors = c;
+            ColorBlock selectedColours = slot.button.colors;
+            selectedColours.normalColor = Color.white;
+            slot.button.colors = selectedColours;
 
             slot.selected.SetActive(currentSkill == index);
             //skill Desc
