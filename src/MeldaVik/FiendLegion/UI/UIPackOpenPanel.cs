@@ -84,7 +84,7 @@ namespace MeldaVik.FiendLegion.UI
             }
 
             displayTimer = TimeManager.Instance.RegisterTimer(delay,
-                                                        new System.Action(() => DisplayReceivedItems(items, quantities)));
+                                                        () => DisplayReceivedItems(items, quantities));
         }
 
         private void DisplayReceivedItems(List<Item> items, List<uint> quantities)
