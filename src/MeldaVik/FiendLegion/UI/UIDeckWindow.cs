@@ -181,7 +181,7 @@ namespace MeldaVik.FiendLegion.UI
             targetPanel = deckPanel;
             targetPanel.canvasGroup.blocksRaycasts = true;
 
-            float aspectRatio = Mathf.Floor((float)Screen.width / (float)Screen.height * 100f) / 100f;
+            float aspectRatio = Mathf.Floor((float)Screen.width / Screen.height * 100f) / 100f;
             _cardsPerPage = 6;
             if (aspectRatio >= 1.333f)
             {

@@ -110,7 +110,7 @@ namespace MeldaVik.FiendLegion.UI
                 currentSkill = player.Heroes[ownedHero].Skill;
 
                 // Set the UI elements
-                heroLevelBar.fillAmount = (float)currXP / (float)reqXP;
+                heroLevelBar.fillAmount = (float)currXP / reqXP;
                 heroXP.text = $"{currXP} / {reqXP}";
 
                 hireContainer.SetActive(false);
